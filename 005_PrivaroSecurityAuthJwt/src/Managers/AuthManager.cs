@@ -108,7 +108,7 @@ public class AuthManager : TokenManager, IAuthManager
         // minutes, long enough to outlive the token.
         int accessTokenCacheDuration = accessTokenTimeout + defaultClockSkew;
         logger.Debug($"---- cache.Set revoked access token, duration: {DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration)}");
-        _ = cache.Set(expiredAccessToken, expiredAccessToken, DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration));
+        cache.Set(expiredAccessToken, expiredAccessToken, DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration));
     }
 
     /// <summary>
@@ -130,7 +130,7 @@ public class AuthManager : TokenManager, IAuthManager
             int accessTokenCacheDuration = accessTokenTimeout + defaultClockSkew;
             // Each session's access token is put on the block list for the same lifetime plus
             // skew.
-            refreshTokensOfUser.ForEach(rt => { logger.Debug($"---- cache.Set revoked access token, duration: {DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration)}"); _ = cache.Set(rt.AccessToken, rt.AccessToken, DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration)); });
+            refreshTokensOfUser.ForEach(rt => { logger.Debug($"---- cache.Set revoked access token, duration: {DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration)}"); cache.Set(rt.AccessToken, rt.AccessToken, DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration)); });
         }
     }
 
@@ -148,7 +148,7 @@ public class AuthManager : TokenManager, IAuthManager
         if (refreshToken != null && !string.IsNullOrEmpty(refreshToken.Token))
         {
             logger.Debug($"---- cache.Set refresh token, duration: {DateTimeOffset.UtcNow.AddMinutes(refreshTokenTimeout)}");
-            _ = cache.Set(refreshToken.Token, refreshToken, DateTimeOffset.UtcNow.AddMinutes(refreshTokenTimeout));
+            cache.Set(refreshToken.Token, refreshToken, DateTimeOffset.UtcNow.AddMinutes(refreshTokenTimeout));
 
             // The same list instance is mutated in place and then stored again.
             usersRefreshTokens.TryGetValue(cacheKey, out List<RefreshToken> refreshTokens);
@@ -168,7 +168,8 @@ public class AuthManager : TokenManager, IAuthManager
     }
 
     /// <summary>
-    /// Filters the user's list and clears the used refresh token after a grace delay of
+    /// Drops the used refresh token and expired ones from the user's list, keeping the user's other
+    /// live sessions, and clears the used refresh token after a grace delay of
     /// graceAccessTokenTimeout seconds, 30 by default.
     /// </summary>
     private void RefreshCache(string cacheKey, string refreshToken, string accessToken, DateTime now, int graceAccessTokenTimeout = 30)
@@ -176,7 +177,7 @@ public class AuthManager : TokenManager, IAuthManager
         usersRefreshTokens.TryGetValue(cacheKey, out List<RefreshToken> refreshTokens);
         if (refreshTokens != null)
         {
-            refreshTokens = refreshTokens.Where(rt => rt.AccessToken == accessToken && rt.Token != refreshToken && rt.ExpireAt < now).ToList();
+            refreshTokens = refreshTokens.Where(rt => rt.Token != refreshToken && rt.ExpireAt >= now).ToList();
             logger.Debug("-- usersRefreshTokens.AddOrUpdate cacheKey : " + cacheKey + ", refreshTokens count: " + refreshTokens.Count);
             _ = usersRefreshTokens.AddOrUpdate(cacheKey, refreshTokens, (s, c) => refreshTokens);
         }
