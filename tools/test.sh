@@ -28,6 +28,10 @@ Xvfb ":$display" -screen 0 1280x1024x24 -nolisten tcp >/dev/null 2>&1 &
 pids+=($!)
 export DISPLAY=":$display"
 
+# An SFTP server of its own on loopback, with a test user and password (SFTP_* variables).
+source tools/sftp-server.sh "$work"
+pids+=("$SFTP_SERVER_PID")
+
 # Mono: backslash paths, and a private registry store.
 export MONO_IOMAP=all
 export MONO_REGISTRY_PATH="$work/registry"

@@ -186,13 +186,12 @@ namespace FTPSecure
             long retVal = FTP_OK;
             try
             {
-                string folder = "";
+                string folder = hostFolderName.StartsWith("/") ? "/" : "";
                 // Each part of the path is created in turn, from the top down, so missing parents
                 // exist before their children. For "a/b/c" the checks are "a", then "a/b", then
-                // "a/b/c". A leading "/" gives an empty first part, and the next part is then
-                // built without a leading slash, so the folders are made relative. A path that
-                // does not exist is created rather than reported as FTP_NO_SOURCE.
-                List<string> folders = hostFolderName.Split('/').ToList();
+                // "a/b/c", relative to the login folder; for "/a/b" they are "/a", then "/a/b".
+                // A path that does not exist is created rather than reported as FTP_NO_SOURCE.
+                List<string> folders = hostFolderName.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 
                 using (SftpClient client = new SftpClient(new ConnectionInfo(_host, _port, _userName, new AuthenticationMethod[]{
                     new PasswordAuthenticationMethod(_userName, _password)
@@ -201,9 +200,9 @@ namespace FTPSecure
                     client.Connect();
                     foreach (string subFolder in folders)
                     {
-                        // The separator is added only after the first part, so the path never
-                        // starts with "/" built here.
-                        if (folder.Length > 0) folder += "/";
+                        // The separator is added only after the first part; an absolute path
+                        // keeps its leading "/".
+                        if (folder.Length > 0 && !folder.EndsWith("/")) folder += "/";
                         folder += subFolder;
                         if (!client.Exists(folder))
                             client.CreateDirectory(folder);
@@ -265,11 +264,11 @@ namespace FTPSecure
                 })))
                 {
                     client.Connect();
-                    List<SftpFile> files = client.ListDirectory(folder).ToList();
+                    List<ISftpFile> files = client.ListDirectory(folder).ToList();
                     // The pattern is matched against the bare file name without case. So "*.TXT"
                     // also finds "report.txt". The list gets the full remote path of each match.
                     Regex pattern = new Regex(WildcardToRegex(fileName), RegexOptions.IgnoreCase);
-                    foreach (SftpFile file in files)
+                    foreach (ISftpFile file in files)
                     {
                         // Directories are skipped even when their names match, so Files holds only
                         // files.
