@@ -7,6 +7,7 @@ root=$(pwd)
 
 need=()
 command -v mono >/dev/null || need+=(mono-devel)
+command -v csharp >/dev/null || need+=(mono-csharp-shell)
 command -v Xvfb >/dev/null || need+=(xvfb)
 [ -x /usr/sbin/sshd ] || need+=(openssh-server)
 if [ ${#need[@]} -gt 0 ]; then
