@@ -222,7 +222,8 @@ namespace Privaro.Net.HttpClient.Helpers
         /// <summary>
         /// The body is written to a temp file first, so the destination is touched only after the
         /// copy and the length check succeed. On an exception the temp file is deleted and the
-        /// error is only logged; the status is left unchanged.
+        /// error is logged; a body that ends before its announced length (the client's own length
+        /// check throws) fails the integrity check too, any other error leaves the status unchanged.
         /// </summary>
         private async Task DownloadFileAsync(string destinationFileName, bool append, HttpResponseMessage httpResponseMessage)
         {
@@ -278,17 +279,22 @@ namespace Privaro.Net.HttpClient.Helpers
                 }
 
                 logger.LogError(ex, "HttpService DownloadFileAsync Exception : {Message}", ex.Message);
+                if (ex.InnerException is HttpIOException { HttpRequestError: HttpRequestError.ResponseEnded })
+                {
+                    httpResponseMessage.StatusCode = (System.Net.HttpStatusCode)999;
+                    httpResponseMessage.ReasonPhrase = "Download integrity check failed";
+                }
             }
         }
 
         /// <summary>
         /// Compares the file length, as the string from GetFileLength, with the first
-        /// Content-Length value. A missing header counts as a pass.
+        /// Content-Length value of the content headers. A missing header counts as a pass.
         /// </summary>
         private bool CheckContentLength(string fileName, HttpResponseMessage httpResponseMessage)
         {
             IEnumerable<string>? contentLengths;
-            httpResponseMessage.Headers.TryGetValues("Content-Length", out contentLengths);
+            httpResponseMessage.Content.Headers.TryGetValues("Content-Length", out contentLengths);
             var contentLength = contentLengths?.First();
 
             return contentLength == null || string.Equals(fileHelper.GetFileLength(fileName), contentLength);
