@@ -5,6 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Win32;
 using NetCore.AutoRegisterDi;
+using NLog;
 using NLog.Extensions.Logging;
 using Privaro.MediaContact.Client.Messaging.Helpers;
 using Privaro.MediaContact.Client.Messaging.Services;
