@@ -37,4 +37,4 @@ pids+=("$SFTP_SERVER_PID")
 export MONO_IOMAP=all
 export MONO_REGISTRY_PATH="$work/registry"
 
-dotnet test "$root/Privaro.sln" "$@"
+dotnet test "$root/Privaro.sln" --blame-hang-timeout 10m "$@"

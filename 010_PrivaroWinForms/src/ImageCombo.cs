@@ -17,6 +17,7 @@ namespace Privaro.WinForms
 		public ImageCombo()
 		{
 			InitializeComponent();
+			base.DrawMode = DrawMode.OwnerDrawFixed;
 		}
 		
 		protected override void Dispose( bool disposing )

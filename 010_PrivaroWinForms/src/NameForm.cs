@@ -22,6 +22,7 @@ namespace Privaro.WinForms
 
         private void uxOKButton_Click(object sender, EventArgs e)
         {
+            _errorProvider.Clear();
             // Whitespace-only input counts as empty.
             if (uxNameTextBox.Text.Trim().Length == 0)
             {

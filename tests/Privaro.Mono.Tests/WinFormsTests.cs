@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Privaro.WinForms;
+using Xunit;
+
+namespace Privaro.Mono.Tests
+{
+    /// <summary>
+    /// 010's controls and dialogs under Mono and Xvfb, used as a calling program uses them.
+    /// </summary>
+    public class WinFormsTests
+    {
+        static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
+
+        static object Call(object target, string method, params object[] args) =>
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
+
+        /// <summary>
+        /// Clicks a button once the modal dialog opened by open() is shown, and returns what open gave.
+        /// </summary>
+        static T WithDialog<T>(Func<T> open, Action<Form> answer)
+        {
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog != null) { timer.Stop(); answer(dialog); }
+            };
+            timer.Start();
+            try { return open(); } finally { timer.Dispose(); }
+        }
+
+        [Fact]
+        public void Every_public_form_and_control_constructs_and_lays_out()
+        {
+            var forms = new Form[]
+            {
+                new NameForm(), new RegDataEditor("t", RegDataEditor.BINARY_TYPE, "v", "e"), new AddReplaceFileForm(),
+                new ListViewExFilterForm(ListviewEx.ColumnType.Numeric), new ListBoxForm(), new DrivesListForm("Drives", ""),
+                new DeleteConfirmationMessageBox("m", "c", new List<string>()),
+            };
+            var controls = new Control[] { new BrowseButton(), new MenuButton(), new SplitContainerEx(), new DataGridviewEx(), new ImageCombo(), new TabControlEx(), new ListviewEx() };
+            Assert.Equal("Name:", Find<Label>(forms[0], "uxNameLabel").Text);
+            Assert.True(Find<Button>(forms[0], "uxOKButton").Top > Find<TextBox>(forms[0], "uxNameTextBox").Bottom);
+            foreach (var form in forms)
+            {
+                Assert.True(form.ClientSize.Width > 100, form.GetType().Name);
+                foreach (Control child in form.Controls)
+                {
+                    Assert.True(child.Width > 0 && child.Height > 0, form.GetType().Name + "." + child.Name);
+                }
+                form.Dispose();
+            }
+            foreach (var control in controls)
+            {
+                Assert.True(control.Width > 0, control.GetType().Name);
+                control.Dispose();
+            }
+            new ErrorProviderEx().Dispose();
+            new NetworkBrowser().Dispose();
+            new ToolStripNumberControl().Dispose();
+        }
+
+        [Fact]
+        public void NameForm_refuses_an_empty_name_then_accepts_one()
+        {
+            using (var form = new NameForm())
+            {
+                form.Show();
+                var ok = Find<Button>(form, "uxOKButton");
+                form.SelectedName = "  ";
+                ok.PerformClick();
+                Assert.Equal(DialogResult.None, form.DialogResult);
+                Assert.True(form.Visible);
+
+                form.SelectedName = "report";
+                ok.PerformClick();
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+            }
+        }
+
+        static char Type(RegDataEditor editor, char key)
+        {
+            var e = new KeyPressEventArgs(key);
+            Call(editor, "uxRegDataTextBox_KeyPress", Find<TextBox>(editor, "uxRegDataTextBox"), e);
+            return e.KeyChar;
+        }
+
+        [Fact]
+        public void RegDataEditor_filters_and_checks_binary_data_and_tidies_multi_string_lines()
+        {
+            using (var binary = new RegDataEditor("Binary", RegDataEditor.BINARY_TYPE, "Value", "Wrong data"))
+            {
+                binary.Show();
+                Assert.Equal("Value", Find<TextBox>(binary, "uxRegValueNameTextBox").Text);
+                Assert.Equal('\0', Type(binary, 'g'));
+                Assert.Equal('A', Type(binary, 'a'));
+                Assert.Equal(' ', Type(binary, ' '));
+                binary.RegData = "0a,1f;\r\n2b";
+                Assert.Equal("0A 1F 2B", binary.RegData);
+
+                var ok = Find<Button>(binary, "uxOKButton");
+                binary.RegData = "0A 1 2B";
+                ok.PerformClick();
+                Assert.Equal(DialogResult.None, binary.DialogResult);
+                binary.RegData = "0A 1F";
+                ok.PerformClick();
+                Assert.Equal(DialogResult.OK, binary.DialogResult);
+                Assert.Equal("0A 1F ", binary.RegData);
+            }
+            using (var multi = new RegDataEditor("Multi", RegDataEditor.MULTI_SZ_TYPE, "Value", "Wrong data"))
+            {
+                multi.Show();
+                Assert.Equal('g', Type(multi, 'g'));
+                multi.RegData = "a\r\n\r\nb";
+                Find<Button>(multi, "uxOKButton").PerformClick();
+                Assert.Equal(DialogResult.OK, multi.DialogResult);
+                Assert.Equal("a\r\nb\r\n", multi.RegData);
+            }
+        }
+
+        [Fact]
+        public void AddReplaceFileForm_options_are_one_choice_and_a_flag()
+        {
+            using (var form = new AddReplaceFileForm())
+            {
+                form.Show();
+                Assert.True(form.ReplaceFile);
+                Find<RadioButton>(form, "uxAddOnFileRadioButton").PerformClick();
+                Assert.False(form.ReplaceFile);
+                Assert.False(form.ApplyForAllFiles);
+                Find<CheckBox>(form, "uxApplyToAllFilesCheckBox").Checked = true;
+                Assert.True(form.ApplyForAllFiles);
+            }
+        }
+
+        [Fact]
+        public void DeleteConfirmationMessageBox_lists_the_items_and_answers_yes()
+        {
+            using (var box = new DeleteConfirmationMessageBox("Delete these?", "Delete", new List<string> { "alpha", "beta" }))
+            {
+                Assert.Equal("Delete", box.Text);
+                Assert.Equal("Delete these?", Find<Label>(box, "uxTextLabel").Text);
+                Assert.Equal(new[] { "- alpha", "- beta" }, Find<ListBox>(box, "uxListBox").Items.Cast<string>());
+                var answer = WithDialog(() => box.ShowDialog(), dialog => Find<Button>(dialog, "uxYesButton").PerformClick());
+                Assert.Equal(DialogResult.Yes, answer);
+            }
+        }
+
+        [Fact]
+        public void ListViewExFilterForm_round_trips_its_filter()
+        {
+            string sep = ListViewExFilterForm.FileSeparator.ToString();
+            using (var text = new ListViewExFilterForm(ListviewEx.ColumnType.String))
+            {
+                Assert.Equal("", text.GetData());
+                var filter = string.Join(sep, "LIKE", "ab", "|", "NOT LIKE %", "z");
+                text.SetData(filter);
+                Assert.Equal(filter, text.GetData());
+            }
+            using (var number = new ListViewExFilterForm(ListviewEx.ColumnType.Numeric))
+            {
+                var filter = string.Join(sep, ">=", "5", "&", "<", "9");
+                number.SetData(filter);
+                Assert.Equal(filter, number.GetData());
+            }
+            using (var number = new ListViewExFilterForm(ListviewEx.ColumnType.Numeric))
+            {
+                // A text comparator is not offered for numbers.
+                number.SetData(string.Join(sep, "LIKE", "x"));
+                Assert.Equal("", number.GetData());
+            }
+        }
+
+        [Fact]
+        public void ListBoxForm_selection_follows_the_mouse()
+        {
+            using (var form = new ListBoxForm())
+            {
+                form.ListBox.Items.AddRange(new object[] { "one", "two", "three" });
+                form.Show();
+                var second = form.ListBox.GetItemRectangle(1);
+                Call(form, "uxListBox_MouseMove", form.ListBox, new MouseEventArgs(MouseButtons.None, 0, second.X + 2, second.Y + 2, 0));
+                Assert.Equal("two", form.ListBox.SelectedItem);
+                Call(form, "uxListBox_MouseMove", form.ListBox, new MouseEventArgs(MouseButtons.None, 0, 2, form.ListBox.ClientSize.Height - 2, 0));
+                Assert.Equal(-1, form.ListBox.SelectedIndex);
+            }
+        }
+
+        [Fact]
+        public void BrowseButton_picks_a_drive_and_checks_users_and_groups_on_this_machine()
+        {
+            using (var browse = new BrowseButton { BrowserType = BrowseButton.BrowserTypeEnum.Disk, DiskName = "/" })
+            {
+                var answer = WithDialog(() => browse.ShowDialog(), dialog =>
+                {
+                    Assert.IsType<DrivesListForm>(dialog);
+                    Assert.Equal("/", ((DrivesListForm)dialog).GetSeletedDrive());
+                    dialog.AcceptButton.PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, answer);
+                Assert.Equal("/", browse.DiskName);
+
+                browse.BrowserType = BrowseButton.BrowserTypeEnum.NTUser;
+                browse.NTUser = "root";
+                Assert.Equal(DialogResult.OK, browse.ShowDialog());
+                browse.NTUser = "no-such-user-here";
+                Assert.Equal(DialogResult.Cancel, browse.ShowDialog());
+
+                browse.BrowserType = BrowseButton.BrowserTypeEnum.NTGroup;
+                browse.NTGroup = "root";
+                Assert.Equal(DialogResult.OK, browse.ShowDialog());
+                browse.NTGroup = "no-such-group-here";
+                Assert.Equal(DialogResult.Cancel, browse.ShowDialog());
+
+                browse.BrowserType = BrowseButton.BrowserTypeEnum.NTAccount;
+                browse.NTAccount = "root";
+                Assert.Equal(DialogResult.OK, browse.ShowDialog());
+
+                browse.BrowserType = BrowseButton.BrowserTypeEnum.Network;
+                Assert.Equal(DialogResult.OK, browse.ShowDialog());
+                Assert.Equal(Environment.MachineName, browse.NetworkComputer);
+            }
+        }
+
+        [Fact]
+        public void SplitContainerEx_minimizes_and_restores_with_its_events_and_their_cancel()
+        {
+            using (var form = new Form { ClientSize = new Size(400, 300) })
+            using (var split = new SplitContainerEx { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(split);
+                form.Show();
+                var events = new List<string>();
+                bool cancel = false;
+                split.Panel1StateCollapse += (sender, e) => { events.Add("collapse"); e.Cancel = cancel; };
+                split.Panel1StateExpand += (sender, e) => events.Add("expand");
+                var button = (ToolStripButton)typeof(SplitContainerEx).GetField("_panel1MinimizeToolStripButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(split);
+
+                button.PerformClick();
+                Assert.True(split.Panel1Minimized);
+                button.PerformClick();
+                Assert.False(split.Panel1Minimized);
+                cancel = true;
+                button.PerformClick();
+                Assert.False(split.Panel1Minimized);
+                Assert.Equal(new[] { "collapse", "expand", "collapse" }, events);
+            }
+        }
+
+        [Fact]
+        public void MenuButton_raises_OnSelectedMenuItem_for_the_chosen_entry()
+        {
+            using (var form = new Form())
+            using (var menu = new MenuButton { Text = "Actions" })
+            {
+                form.Controls.Add(menu);
+                form.Show();
+                menu.DisplayMenuItems = new List<ToolStripMenuItem> { new ToolStripMenuItem("Open") { Name = "open" }, new ToolStripMenuItem("-"), new ToolStripMenuItem("Close") { Name = "close" } };
+                var chosen = new List<object>();
+                menu.OnSelectedMenuItem += (sender, e) => chosen.Add(sender);
+                Find<Button>(menu, "uxMenuButton").PerformClick();
+                var strip = (ContextMenuStrip)typeof(MenuButton).GetField("_contextMenuStrip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+                Assert.IsType<ToolStripSeparator>(strip.Items[1]);
+                strip.Items[2].PerformClick();
+                Assert.Single(chosen);
+                Assert.Equal("close", ((ToolStripMenuItem)chosen[0]).Name);
+                strip.Close();
+            }
+        }
+    }
+}
