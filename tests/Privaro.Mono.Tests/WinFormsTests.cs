@@ -274,5 +274,232 @@ namespace Privaro.Mono.Tests
                 strip.Close();
             }
         }
+    
+        [Fact]
+        public void DataGridviewEx_copies_and_exports_its_rows()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "grid-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            using (var form = new Form())
+            using (var grid = new DataGridviewEx { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(grid);
+                form.Show();
+                grid.Columns.Add("name", "Name");
+                grid.Columns.Add("value", "Value");
+                grid.Columns.Add(new DataGridViewCheckBoxColumn { Name = "flag", HeaderText = "Flag" });
+                grid.Rows.Add("alpha", "1", true);
+                grid.Rows.Add("beta", null, false);
+                grid.Rows[1].Cells[1].ToolTipText = "tip";
+                grid.Rows.Add("hidden", "3", false);
+                grid.Rows[2].Tag = false;
+                grid.AllowUserToAddRows = false;
+
+                grid.CopyToClipboard(false, true, true);
+                Assert.Equal("Name\tValue\r\nalpha\t1\r\nbeta\ttip\r\n", Clipboard.GetText());
+
+                var csv = Path.Combine(dir, "rows.csv");
+                grid.ExportToCSV(csv, false, true, false);
+                Assert.Equal("Name;Value\r\nalpha;1\r\nbeta;tip\r\nhidden;3\r\n", File.ReadAllText(csv));
+
+                var xml = Path.Combine(dir, "rows.xml");
+                grid.ExportToXML(xml, "Stock", false, true, true);
+                var doc = System.Xml.Linq.XDocument.Load(xml);
+                Assert.Equal("Stock", doc.Root.Element("Title").Value);
+                Assert.Equal(new[] { "Name", "Value" }, doc.Root.Element("Header").Elements("item").Select(e => e.Value));
+                Assert.Equal(new[] { "alpha|1", "beta|tip" }, doc.Root.Elements("Row").Select(r => string.Join("|", r.Elements("item").Select(e => e.Value))));
+
+                // The stylesheet is deployed beside the running program, here the test host.
+                var xsl = Path.Combine(Application.StartupPath, "MCGridview.xsl");
+                bool deployed = !File.Exists(xsl);
+                if (deployed) File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MCGridview.xsl"), xsl);
+                var html = Path.Combine(dir, "rows.html");
+                try { grid.ExportToHTML(html, "Stock", false, true, false); }
+                finally { if (deployed) File.Delete(xsl); }
+                var page = File.ReadAllText(html);
+                Assert.Contains("<h1>Stock</h1>", page);
+                Assert.Contains("<th>Name</th>", page);
+                Assert.Contains("<td>hidden</td>", page);
+                Assert.False(File.Exists(html + ".xml"));
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void DataGridViewMultiImagesCell_tracks_the_image_under_the_pointer()
+        {
+            var images = Enumerable.Range(0, 3).Select(i => (Image)new Bitmap(16, 16)).ToList();
+            using (var form = new Form { ClientSize = new Size(300, 200), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) })
+            using (var grid = new DataGridView { Dock = DockStyle.Fill, RowHeadersVisible = false, ColumnHeadersVisible = false, AllowUserToAddRows = false })
+            {
+                form.Controls.Add(grid);
+                grid.Columns.Add(new DataGridViewImageColumn { Width = 100 });
+                grid.Rows.Add();
+                var cell = new DataGridViewMultiImagesCell(images);
+                grid.Rows[0].Cells[0] = cell;
+                Assert.Equal(new Size(60, 16), ((Image)cell.Value).Size);
+                form.Show();
+                Application.DoEvents();
+
+                var bounds = grid.GetCellDisplayRectangle(0, 0, false);
+                int Pointed(int x)
+                {
+                    Cursor.Position = grid.PointToScreen(new Point(bounds.X + x, bounds.Y + bounds.Height / 2));
+                    grid.InvalidateCell(cell);
+                    grid.Update();
+                    Application.DoEvents();
+                    return cell.SelectedImageIndex;
+                }
+                Assert.Equal(0, Pointed(5));
+                Assert.Equal(2, Pointed(45));
+                Assert.Equal(-1, Pointed(70));
+            }
+        }
+
+        [Fact]
+        public void Item_helpers_select_combo_entries_by_their_data()
+        {
+            using (var combo = new ComboBox())
+            {
+                combo.Items.AddRange(new object[] { new StringItem("One", "1"), new StringItem("Two", "2") });
+                Assert.True(StringItem.SelectComboByItemData(combo, "2"));
+                Assert.Equal(1, combo.SelectedIndex);
+                Assert.False(StringItem.SelectComboByItemData(combo, "TWO"));
+                Assert.Equal(1, combo.SelectedIndex);
+
+                combo.Items.Clear();
+                combo.Items.AddRange(new object[] { new IntItem("Ten", 10), new IntItem("Twenty", 20) });
+                Assert.True(IntItem.SelectComboByIntItemData(combo, 20));
+                Assert.Equal(1, combo.SelectedIndex);
+
+                combo.Items.Clear();
+                combo.Items.AddRange(new object[] { new StringIntItem("A", new IntItem("inner-a", 1)), new StringIntItem("B", new IntItem("inner-b", 2)) });
+                Assert.True(StringIntItem.SelectComboByIntItemData(combo, 2));
+                Assert.Equal(1, combo.SelectedIndex);
+                Assert.True(StringIntItem.SelectComboByItemData(combo, "inner-a"));
+                Assert.Equal(0, combo.SelectedIndex);
+                Assert.False(StringIntItem.SelectComboByItemData(combo, "A"));
+            }
+            var cell = new DataGridViewComboBoxCell();
+            cell.Items.AddRange(new StringItem("One", "1"), new StringItem("Two", "2"));
+            Assert.True(StringItem.SelectComboByItemData(cell, "2"));
+            Assert.Equal("Two", ((StringItem)cell.Value).Name);
+            Assert.False(StringItem.ContaintItemData(cell, "3"));
+        }
+
+        [Fact]
+        public void ImageCombo_is_owner_drawn_and_draws_its_item_image()
+        {
+            using (var combo = new ImageCombo { Width = 120 })
+            using (var image = new Bitmap(16, 16))
+            {
+                using (var g = Graphics.FromImage(image)) g.Clear(Color.Red);
+                combo.Items.Add(new ImageComboItem { Item = "red", Image = image });
+                Assert.Equal(DrawMode.OwnerDrawFixed, ((ComboBox)combo).DrawMode);
+
+                using (var canvas = new Bitmap(120, 16))
+                using (var g = Graphics.FromImage(canvas))
+                {
+                    Call(combo, "OnDrawItem", new DrawItemEventArgs(g, combo.Font, new Rectangle(0, 0, 120, 16), 0, DrawItemState.None));
+                    Assert.Equal(Color.Red.ToArgb(), canvas.GetPixel(8, 8).ToArgb());
+                    Assert.NotEqual(Color.Red.ToArgb(), canvas.GetPixel(100, 8).ToArgb());
+                }
+            }
+        }
+
+        [Fact]
+        public void ToolStripNumberControl_raises_ValueChanged_as_itself()
+        {
+            using (var number = new ToolStripNumberControl())
+            {
+                object sender = null;
+                number.ValueChanged += (s, e) => sender = s;
+                ((NumericUpDown)number.NumericUpDownControl).Value = 5;
+                Assert.Same(number, sender);
+            }
+        }
+
+        [Fact]
+        public void ErrorProviderEx_counts_errors_and_flags_the_tab_page()
+        {
+            using (var form = new Form())
+            using (var provider = new ErrorProviderEx())
+            {
+                var tabs = new TabControlEx();
+                var page = new TabPage("General") { Name = "general" };
+                var box = new TextBox();
+                page.Controls.Add(box);
+                tabs.TabPages.Add(page);
+                form.Controls.Add(tabs);
+
+                provider.SetError(box, "Required");
+                Assert.Equal(1, provider.ErrorsCount);
+                Assert.Equal("Required", page.ToolTipText);
+                Assert.Equal("Required", provider.GetError(box));
+                provider.SetError(box, "");
+                Assert.Equal(2, provider.ErrorsCount);
+                Assert.Equal("", page.ToolTipText);
+                provider.Clear();
+                Assert.Equal(0, provider.ErrorsCount);
+            }
+        }
+
+        [Fact]
+        public void TreeNodeEx_finds_nodes_by_tag_and_name_and_expands_one()
+        {
+            using (var tree = new TreeView())
+            {
+                var root = new TreeNodeEx("Root", "r", "", "") { Name = "root" };
+                var child = new TreeNodeEx("Child", "c", "", "") { Name = "child" };
+                var leaf = new TreeNodeEx("Leaf", "l", "", "") { Name = "leaf" };
+                child.Nodes.Add(leaf);
+                root.Nodes.Add(child);
+                tree.Nodes.Add(root);
+
+                Assert.Same(leaf, TreeNodeEx.FindNode(tree.Nodes, "l"));
+                Assert.Null(TreeNodeEx.FindNode(tree.Nodes, "x"));
+                Assert.Same(child, TreeNodeEx.FindNodeByName(tree.Nodes, "child"));
+                Assert.Null(TreeNodeEx.FindNodeByName(null, "child"));
+                TreeNodeEx.ExpandNodeByName(tree, "child");
+                Assert.True(child.IsExpanded);
+                Assert.False(root.IsExpanded);
+            }
+        }
+
+        [Fact]
+        public void ListviewEx_quick_search_selects_matching_rows_forward_and_back()
+        {
+            using (var form = new Form { ClientSize = new Size(400, 300) })
+            using (var list = new ListviewEx { Dock = DockStyle.Fill, View = View.Details })
+            {
+                form.Controls.Add(list);
+                list.Columns.Add("name", "Name", 150);
+                list.Columns.Add("city", "City", 150);
+                list.Columns.Add("hidden", "Hidden", 0);
+                foreach (var row in new[] { "Anna|Paris", "Bob|Lyon", "Carla|paris", "Dan|Nice", "Eve|Parisot" })
+                    list.Items.Add(new ListViewItem(row.Split('|')));
+                form.Show();
+
+                Call(list, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.F));
+                var bar = list.Controls.Cast<Control>().Single(c => c.GetType().Name == "PanelQuickSearch");
+                Assert.True(bar.Visible);
+                var columns = (ComboBox)bar.Controls.Find("uxColumnsComboBox", true).Single();
+                Assert.Equal(new[] { "Name", "City" }, columns.Items.Cast<StringItem>().Select(i => i.ItemData));
+
+                string Search(string text, string direction)
+                {
+                    var directions = bar.GetType().GetNestedType("SearchDirection");
+                    Call(bar, "OnSearchChanged", text, "city", Enum.Parse(directions, direction));
+                    return list.SelectedItems.Count == 1 ? list.SelectedItems[0].Text : null;
+                }
+                Assert.Equal("Anna", Search("PARIS", "None"));
+                Assert.Equal("Anna", Search("paris", "None"));
+                Assert.Equal("Carla", Search("paris", "Next"));
+                Assert.Equal("Eve", Search("paris", "Next"));
+                Assert.Equal("Carla", Search("paris", "Previous"));
+                Assert.Equal("Dan", Search("nice", "Next"));
+                Assert.Equal("Dan", Search("lyon", "Next"));
+            }
+        }
     }
 }
