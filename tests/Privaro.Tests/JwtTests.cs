@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Security.Claims;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -226,6 +227,39 @@ public class JwtTests
         Assert.Equal(HttpStatusCode.OK, (await Get(multiServer, rsaToken)).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await Get(multiServer, symmetric)).StatusCode);
         Assert.Equal(HttpStatusCode.Unauthorized, (await Get(multiServer, "Bearer abc")).StatusCode);
+    }
+
+    class CallerValidator : ISecurityTokenValidator
+    {
+        public bool CanValidateToken => true;
+        public int MaximumTokenSizeInBytes { get; set; } = 1 << 16;
+        public bool CanReadToken(string token) => true;
+        public ClaimsPrincipal ValidateToken(string token, TokenValidationParameters parameters, out SecurityToken validatedToken)
+        {
+            if (token != "caller-token") throw new SecurityTokenException("refused");
+            validatedToken = new JwtSecurityToken();
+            return new ClaimsPrincipal(new ClaimsIdentity(Claims, "caller"));
+        }
+    }
+
+    [Fact]
+    public async Task Clearing_the_default_validator_leaves_validation_to_the_callers_validators()
+    {
+        var parameters = new TokenValidationParameters { IssuerSigningKey = new SymmetricSecurityKey(System.Text.Encoding.ASCII.GetBytes(Secret)), ValidateIssuer = false, ValidateAudience = false };
+        var good = NewAuthManager().Item1.GetUserAccessToken(Claims, DateTime.UtcNow, Secret);
+
+        var withCaller = await StartServer(services =>
+        {
+            services.AddPrivaroJwtAuthentication(true, parameters);
+#pragma warning disable CS0618
+            services.Configure<JwtBearerOptions>(JwtBearerDefaults.AuthenticationScheme, o => o.SecurityTokenValidators.Add(new CallerValidator()));
+#pragma warning restore CS0618
+        });
+        Assert.Equal(HttpStatusCode.OK, (await Get(withCaller, "caller-token")).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await Get(withCaller, good)).StatusCode);
+
+        var cleared = await StartServer(services => services.AddPrivaroJwtAuthentication(true, parameters));
+        Assert.Equal(HttpStatusCode.Unauthorized, (await Get(cleared, good)).StatusCode);
     }
 
     [Fact]

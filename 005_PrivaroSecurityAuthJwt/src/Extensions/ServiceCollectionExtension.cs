@@ -136,8 +136,10 @@ namespace Privaro.Security.Auth.Jwt.Extensions
 
                 if (clearDefaultValidator)
                 {
-                    // Clearing removes the built-in validator; some validator must then be
+                    // Validation then goes through SecurityTokenValidators, not TokenHandlers, and
+                    // clearing removes the built-in validator; some validator must then be
                     // supplied or no token can be validated.
+                    options.UseSecurityTokenValidators = true;
                     options.SecurityTokenValidators.Clear();
                 }
             });
