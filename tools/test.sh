@@ -9,6 +9,7 @@ need=()
 command -v mono >/dev/null || need+=(mono-devel)
 command -v csharp >/dev/null || need+=(mono-csharp-shell)
 command -v Xvfb >/dev/null || need+=(xvfb)
+ldconfig -p | grep -q libXtst.so.6 || need+=(libxtst6)
 [ -x /usr/sbin/sshd ] || need+=(openssh-server)
 if [ ${#need[@]} -gt 0 ]; then
   apt-get update -qq

@@ -45,6 +45,7 @@ namespace Privaro.WinForms
 
         private Button _IHMDefaultCancelButton;
         private Button _IHMDefaultAcceptButton;
+        private bool _IHMDefaultButtonsSaved;
         private Form _IHMParentForm;
 
         # region Constructeur :
@@ -193,13 +194,14 @@ namespace Privaro.WinForms
                 {
                     int rowIndex = 0;
                     // Each buffered row adds a new row at the end, and values are copied cell by
-                    // cell by column index. The source row must come from a grid with a matching
-                    // column layout, or the index can fall outside the new row.
+                    // cell by position (a cut row's cells report ColumnIndex -1 under Mono). The
+                    // source row must come from a grid with a matching column layout, or the
+                    // position can fall outside the new row.
                     using (DataGridViewRow row = this.Rows[rowIndex = this.Rows.Add()])
                     {
                         foreach (DataGridViewCell cell in l.Cells)
                         {
-                            row.Cells[cell.ColumnIndex].Value = cell.Value;
+                            row.Cells[l.Cells.IndexOf(cell)].Value = cell.Value;
                         }
                     }
                 }
@@ -937,15 +939,18 @@ namespace Privaro.WinForms
             _IHMParentForm = GetParentForm();
 
             // sauvegarde et invalidation des boutons par défaut pour le refresh sur le focus_lost
-            if (_IHMParentForm != null)
+            if (_IHMParentForm != null && !_IHMDefaultButtonsSaved)
             {
                 // The form's default buttons are saved and then cleared while the grid has focus.
                 // This lets Enter and Escape reach the grid instead of triggering the form's
                 // accept or cancel button. The cast assumes both are Button instances or null.
+                // They are saved once until OnLeave: Mono raises Enter again around a cell edit,
+                // when they are already cleared.
                 _IHMDefaultCancelButton = (Button)(_IHMParentForm.CancelButton);
                 _IHMDefaultAcceptButton = (Button)(_IHMParentForm.AcceptButton);
                 _IHMParentForm.CancelButton = null;
                 _IHMParentForm.AcceptButton = null;
+                _IHMDefaultButtonsSaved = true;
             }
         }
 
@@ -960,6 +965,7 @@ namespace Privaro.WinForms
             {
                 _IHMParentForm.CancelButton = (IButtonControl)(_IHMDefaultCancelButton);
                 _IHMParentForm.AcceptButton = (IButtonControl)(_IHMDefaultAcceptButton);
+                _IHMDefaultButtonsSaved = false;
             }
         }
 

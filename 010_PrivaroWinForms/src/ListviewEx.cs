@@ -27,8 +27,13 @@ namespace Privaro.WinForms
                 {
                     quickSearch = new PanelQuickSearch(this);
                     quickSearch.SearchChanged += QuickSearch_SearchChanged;
-                    Controls.Add(quickSearch);
                 }
+                // Added anew once visible, so that it lies over the list's own item window: Mono
+                // stacks a list's child that is shown again under that window, and only
+                // Controls.Add lifts it above.
+                quickSearch.Visible = true;
+                Controls.Remove(quickSearch);
+                Controls.Add(quickSearch);
                 quickSearch.LoadVisibleColumnsComboBox();
                 quickSearch.Show();
                 e.Handled = true;

@@ -48,7 +48,6 @@ namespace Privaro.WinForms
             // 
             // uxOKButton
             // 
-            this.uxOKButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this.uxOKButton, "uxOKButton");
             this.uxOKButton.Name = "uxOKButton";
             this.uxOKButton.UseVisualStyleBackColor = true;

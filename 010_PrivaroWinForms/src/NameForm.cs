@@ -29,8 +29,8 @@ namespace Privaro.WinForms
                 _errorProvider.SetError(uxNameTextBox, Strings.ErrorMandatoryField);
             }
 
-            // None keeps the dialog open. Otherwise the OK button's own DialogResult would close
-            // it.
+            // None keeps the dialog open; OK closes it. The OK button has no DialogResult of its
+            // own, which would close the dialog before this handler runs under Mono.
             if (_errorProvider.ErrorsCount > 0)
             {
                 this.DialogResult = DialogResult.None;

@@ -49,10 +49,11 @@ namespace Privaro.Winforms
         public new void Show()
         {
             // Selecting all lets new typing overwrite the previous search. OnGotFocus repeats this
-            // once the panel itself receives focus.
+            // once the panel itself receives focus. The panel is shown first: a hidden text box
+            // takes no focus.
             uxToFindTextBox.SelectAll();
-            uxToFindTextBox.Focus();
             base.Show();
+            uxToFindTextBox.Focus();
         }
 
         

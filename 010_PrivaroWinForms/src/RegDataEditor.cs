@@ -175,8 +175,8 @@ namespace Privaro.WinForms
                 string dblcrlf = string.Format("{0}{0}", crlf);
                 // Appending a line break and then collapsing doubles leaves exactly one CRLF after
                 // each entry and removes blank lines. For example, "a\r\n\r\nb" becomes
-                // "a\r\nb\r\n".
-                RegData = string.Format("{0}{1}", RegData, crlf);
+                // "a\r\nb\r\n". A bare LF (a typed Enter under Mono) is made a CRLF first.
+                RegData = string.Format("{0}{1}", RegData.Replace(crlf, "\n").Replace("\n", crlf), crlf);
                 while (RegData.Contains(dblcrlf))
                 {
                     RegData = RegData.Replace(dblcrlf, crlf);
@@ -191,7 +191,8 @@ namespace Privaro.WinForms
                 uxRegDataTextBox.SelectionStart = errorPos;
                 uxRegDataTextBox.SelectionLength = 1;
             }
-            // None keeps the dialog open despite the OK button's own DialogResult.
+            // None keeps the dialog open; OK closes it (the OK button has no DialogResult of its
+            // own).
             this.DialogResult = (seemWrong ? DialogResult.None : DialogResult.OK);
         }
 
@@ -253,7 +254,6 @@ namespace Privaro.WinForms
             // 
             // uxOKButton
             // 
-            this.uxOKButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this.uxOKButton, "uxOKButton");
             this.uxOKButton.Name = "uxOKButton";
             this.uxOKButton.UseVisualStyleBackColor = true;

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Privaro.WinForms;
 using Xunit;
@@ -22,15 +23,19 @@ namespace Privaro.Mono.Tests
             target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
 
         /// <summary>
-        /// Clicks a button once the modal dialog opened by open() is shown, and returns what open gave.
+        /// Answers the modal dialog opened by open() while it is shown, each answer in a tick of its own
+        /// (one after a click that closes the dialog never runs), and returns what open gave.
         /// </summary>
-        static T WithDialog<T>(Func<T> open, Action<Form> answer)
+        static T WithDialog<T>(Func<T> open, params Action<Form>[] answers)
         {
+            int next = 0;
             var timer = new Timer { Interval = 200 };
             timer.Tick += (sender, e) =>
             {
                 var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
-                if (dialog != null) { timer.Stop(); answer(dialog); }
+                if (dialog == null) return;
+                if (next == answers.Length - 1) timer.Stop();
+                answers[next++](dialog);
             };
             timer.Start();
             try { return open(); } finally { timer.Dispose(); }
@@ -72,16 +77,13 @@ namespace Privaro.Mono.Tests
         {
             using (var form = new NameForm())
             {
-                form.Show();
                 var ok = Find<Button>(form, "uxOKButton");
-                form.SelectedName = "  ";
-                ok.PerformClick();
-                Assert.Equal(DialogResult.None, form.DialogResult);
-                Assert.True(form.Visible);
-
-                form.SelectedName = "report";
-                ok.PerformClick();
-                Assert.Equal(DialogResult.OK, form.DialogResult);
+                bool keptOpen = false;
+                var result = WithDialog(form.ShowDialog,
+                    dialog => { form.SelectedName = "  "; ok.PerformClick(); },
+                    dialog => { keptOpen = true; form.SelectedName = "report"; ok.PerformClick(); });
+                Assert.True(keptOpen);
+                Assert.Equal(DialogResult.OK, result);
             }
         }
 
@@ -93,11 +95,10 @@ namespace Privaro.Mono.Tests
         }
 
         [Fact]
-        public void RegDataEditor_filters_and_checks_binary_data_and_tidies_multi_string_lines()
+        public void RegDataEditor_filters_and_checks_binary_data()
         {
             using (var binary = new RegDataEditor("Binary", RegDataEditor.BINARY_TYPE, "Value", "Wrong data"))
             {
-                binary.Show();
                 Assert.Equal("Value", Find<TextBox>(binary, "uxRegValueNameTextBox").Text);
                 Assert.Equal('\0', Type(binary, 'g'));
                 Assert.Equal('A', Type(binary, 'a'));
@@ -106,22 +107,30 @@ namespace Privaro.Mono.Tests
                 Assert.Equal("0A 1F 2B", binary.RegData);
 
                 var ok = Find<Button>(binary, "uxOKButton");
-                binary.RegData = "0A 1 2B";
-                ok.PerformClick();
-                Assert.Equal(DialogResult.None, binary.DialogResult);
-                binary.RegData = "0A 1F";
-                ok.PerformClick();
-                Assert.Equal(DialogResult.OK, binary.DialogResult);
+                bool keptOpen = false;
+                var result = WithDialog(binary.ShowDialog,
+                    dialog => { binary.RegData = "0A 1 2B"; ok.PerformClick(); },
+                    dialog => { keptOpen = true; binary.RegData = "0A 1F"; ok.PerformClick(); });
+                Assert.True(keptOpen);
+                Assert.Equal(DialogResult.OK, result);
                 Assert.Equal("0A 1F ", binary.RegData);
             }
+        }
+
+        [Fact]
+        public void RegDataEditor_makes_one_CRLF_line_per_entry_from_typed_LF_lines()
+        {
             using (var multi = new RegDataEditor("Multi", RegDataEditor.MULTI_SZ_TYPE, "Value", "Wrong data"))
             {
-                multi.Show();
                 Assert.Equal('g', Type(multi, 'g'));
-                multi.RegData = "a\r\n\r\nb";
-                Find<Button>(multi, "uxOKButton").PerformClick();
-                Assert.Equal(DialogResult.OK, multi.DialogResult);
-                Assert.Equal("a\r\nb\r\n", multi.RegData);
+                var result = WithDialog(multi.ShowDialog, dialog =>
+                {
+                    // A typed Enter gives a bare LF under Mono.
+                    Find<TextBox>(dialog, "uxRegDataTextBox").Text = "alpha\n\nbeta\r\n\r\ngamma";
+                    Find<Button>(dialog, "uxOKButton").PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, result);
+                Assert.Equal("alpha\r\nbeta\r\ngamma\r\n", multi.RegData);
             }
         }
 
@@ -326,6 +335,59 @@ namespace Privaro.Mono.Tests
         }
 
         [Fact]
+        public void DataGridviewEx_cut_then_paste_brings_the_row_back_with_its_values()
+        {
+            using (var form = new Form())
+            using (var grid = new DataGridviewEx { Dock = DockStyle.Fill, AllowUserToAddRows = false })
+            {
+                grid.ContextMenuStrip = new ContextMenuStrip();
+                grid.Columns.Add("name", "Name");
+                grid.Columns.Add("value", "Value");
+                grid.Rows.Add("alpha", "1");
+                grid.Rows.Add("beta", "2");
+                form.Controls.Add(grid);
+                form.Show();
+                grid.Focus();
+                grid.ClearSelection();
+                grid.Rows[0].Selected = true;
+
+                grid.ContextMenuStrip.Items["Cut"].PerformClick();
+                grid.ContextMenuStrip.Items["Paste"].PerformClick();
+                Assert.Equal(new[] { "beta|2", "alpha|1" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value));
+            }
+        }
+
+        [Fact]
+        public void DataGridviewEx_gives_the_form_its_default_buttons_back_after_a_cell_edit()
+        {
+            using (var form = new Form())
+            {
+                // The grid handles the default buttons when it sits in a UserControl.
+                var host = new UserControl { Dock = DockStyle.Top };
+                var grid = new DataGridviewEx { Dock = DockStyle.Fill };
+                host.Controls.Add(grid);
+                var box = new TextBox { Dock = DockStyle.Bottom };
+                Button ok = new Button(), cancel = new Button();
+                form.Controls.AddRange(new Control[] { host, box, ok, cancel });
+                form.AcceptButton = ok;
+                form.CancelButton = cancel;
+                grid.Columns.Add("name", "Name");
+                grid.Rows.Add("alpha");
+                form.Show();
+
+                grid.Focus();
+                Assert.Null(form.AcceptButton);
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "beta";
+                box.Focus();
+                Assert.Equal("beta", grid.Rows[0].Cells[0].Value);
+                Assert.Same(ok, form.AcceptButton);
+                Assert.Same(cancel, form.CancelButton);
+            }
+        }
+
+        [Fact]
         public void DataGridViewMultiImagesCell_tracks_the_image_under_the_pointer()
         {
             var images = Enumerable.Range(0, 3).Select(i => (Image)new Bitmap(16, 16)).ToList();
@@ -499,6 +561,70 @@ namespace Privaro.Mono.Tests
                 Assert.Equal("Carla", Search("paris", "Previous"));
                 Assert.Equal("Dan", Search("nice", "Next"));
                 Assert.Equal("Dan", Search("lyon", "Next"));
+            }
+        }
+
+        [DllImport("libX11")] static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11")] static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libX11")] static extern int XSetInputFocus(IntPtr display, IntPtr window, int revertTo, IntPtr time);
+        [DllImport("libX11")] static extern int XKeysymToKeycode(IntPtr display, IntPtr keysym);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeKeyEvent(IntPtr display, int keycode, bool press, IntPtr delay);
+
+        /// <summary>
+        /// Gives the form the X keyboard focus, as a window manager would, then presses the keys (X keysyms)
+        /// together through the X server, as xdotool does.
+        /// </summary>
+        static void PressKeys(Form form, params int[] keysyms)
+        {
+            var display = XOpenDisplay(IntPtr.Zero);
+            XSetInputFocus(display, form.Handle, 1, IntPtr.Zero);
+            foreach (var key in keysyms) XTestFakeKeyEvent(display, XKeysymToKeycode(display, (IntPtr)key), true, IntPtr.Zero);
+            foreach (var key in Enumerable.Reverse(keysyms)) XTestFakeKeyEvent(display, XKeysymToKeycode(display, (IntPtr)key), false, IntPtr.Zero);
+            XCloseDisplay(display);
+            for (int i = 0; i < 10; i++) { System.Threading.Thread.Sleep(20); Application.DoEvents(); }
+        }
+
+        /// <summary>
+        /// Whether the screen shows more than white where the control lies, i.e. the control itself and
+        /// not a white window over it.
+        /// </summary>
+        static bool ShownOnScreen(Control control)
+        {
+            control.Refresh();
+            using (var bitmap = new Bitmap(control.Width, control.Height))
+            {
+                using (var g = Graphics.FromImage(bitmap)) g.CopyFromScreen(control.PointToScreen(Point.Empty), Point.Empty, control.Size);
+                for (int x = 0; x < bitmap.Width; x++)
+                    for (int y = 0; y < bitmap.Height; y++)
+                        if (bitmap.GetPixel(x, y).ToArgb() != Color.White.ToArgb()) return true;
+            }
+            return false;
+        }
+
+        [Fact]
+        public void ListviewEx_quick_search_opens_on_top_with_the_focus_on_every_Ctrl_F()
+        {
+            using (var form = new Form { ClientSize = new Size(400, 300) })
+            using (var list = new ListviewEx { Dock = DockStyle.Fill, View = View.Details })
+            {
+                form.Controls.Add(list);
+                list.Columns.Add("name", "Name", 150);
+                list.Items.Add("Anna");
+                form.Show();
+                list.Focus();
+                const int ControlKey = 0xffe3, EscapeKey = 0xff1b;
+                foreach (var typed in new[] { "an", "b" })
+                {
+                    PressKeys(form, ControlKey, 'f');
+                    var bar = list.Controls.Cast<Control>().Single(c => c.GetType().Name == "PanelQuickSearch");
+                    var box = bar.Controls.Find("uxToFindTextBox", true).Single();
+                    foreach (char key in typed) PressKeys(form, key);
+                    Assert.Equal(typed, box.Text);
+                    // The search box, not the list's white item window, is on the screen.
+                    Assert.True(ShownOnScreen(box));
+                    PressKeys(form, EscapeKey);
+                    Assert.False(bar.Visible);
+                }
             }
         }
     }
