@@ -38,7 +38,13 @@ public class MessagingTests : IDisposable
         Environment.SetEnvironmentVariable("REGISTRY_INI", registry);
     }
 
-    public void Dispose() => Directory.Delete(dir, true);
+    public void Dispose()
+    {
+        Directory.Delete(dir, true);
+        // NLogHelper joins RootSystemFolder and \MCC\MediaContact with backslashes: here the log
+        // folder is named that way beside dir.
+        if (Directory.Exists(dir + @"\MCC\MediaContact")) Directory.Delete(dir + @"\MCC\MediaContact", true);
+    }
 
     static async Task<(WebApplication, int)> StartServer(Action<WebApplication> map = null)
     {
