@@ -40,6 +40,10 @@ public class MessagingTests : IDisposable
 
     public void Dispose()
     {
+        // NLog's configuration outlives the test: its log file is pointed away from dir, so that no
+        // later log (of any test) writes there again.
+        Environment.SetEnvironmentVariable("REGISTRY_INI", null);
+        new NLogHelper().Configure();
         Directory.Delete(dir, true);
         // NLogHelper joins RootSystemFolder and \MCC\MediaContact with backslashes: here the log
         // folder is named that way beside dir.
