@@ -545,7 +545,7 @@ namespace Privaro.Mono.Tests
                 Call(list, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.F));
                 var bar = list.Controls.Cast<Control>().Single(c => c.GetType().Name == "PanelQuickSearch");
                 Assert.True(bar.Visible);
-                var columns = (ComboBox)bar.Controls.Find("uxColumnsComboBox", true).Single();
+                var columns = Find<ComboBox>(bar, "uxColumnsComboBox");
                 Assert.Equal(new[] { "Name", "City" }, columns.Items.Cast<StringItem>().Select(i => i.ItemData));
 
                 string Search(string text, string direction)
@@ -617,7 +617,7 @@ namespace Privaro.Mono.Tests
                 {
                     PressKeys(form, ControlKey, 'f');
                     var bar = list.Controls.Cast<Control>().Single(c => c.GetType().Name == "PanelQuickSearch");
-                    var box = bar.Controls.Find("uxToFindTextBox", true).Single();
+                    var box = Find<TextBox>(bar, "uxToFindTextBox");
                     foreach (char key in typed) PressKeys(form, key);
                     Assert.Equal(typed, box.Text);
                     // The search box, not the list's white item window, is on the screen.
