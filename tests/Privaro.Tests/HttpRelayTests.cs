@@ -43,6 +43,7 @@ public sealed class HttpRelayService : IAsyncLifetime
         {
             var body = await new StreamReader(c.Request.Body).ReadToEndAsync();
             c.Response.Headers["X-Reply"] = "yes";
+            c.Response.Headers["X-Multi"] = new[] { "one", "two" };
             return $"{c.Request.Method}|{c.Request.ContentType}|{c.Request.Headers["X-Test"]}|{body}";
         });
         Target.MapGet("/file", async (HttpContext c) =>
@@ -128,6 +129,7 @@ public class HttpRelayTests : IClassFixture<HttpRelayService>
         Assert.Equal(200, post.ResultCode);
         Assert.Equal("POST|application/json; charset=utf-8|t1|{\"a\":1}", post.Body);
         Assert.Contains(post.Headers, h => h.Name == "X-Reply" && h.Value == "yes");
+        Assert.Contains(post.Headers, h => h.Name == "X-Multi" && h.Value == "one, two");
 
         var get = await Send("GET", "/echo");
         Assert.Equal("GET|text/plain; charset=utf-8||", get.Body);
@@ -179,6 +181,10 @@ public class HttpRelayTests : IClassFixture<HttpRelayService>
         Assert.Equal(999, truncated.ResultCode);
         Assert.Equal("Download integrity check failed", truncated.Exception);
         Assert.Equal("hello", System.IO.File.ReadAllText(target));
+        // A file that cannot be written fails the call.
+        var unwritable = await File("GET", fixture.TargetUrl + "/file", Path.Combine(fixture.Dir, "missing", "download.txt"));
+        Assert.Equal(999, unwritable.ResultCode);
+        Assert.NotEmpty(unwritable.Exception);
         Assert.Equal(new[] { "appsettings.json", "download.txt" }, Directory.GetFiles(fixture.Dir).Select(Path.GetFileName).Where(n => n != "upload.bin").OrderBy(n => n));
     }
 

@@ -40,6 +40,11 @@ public class FileHelper : IFileHelper
                     {
                         fileSystem.File.Move(tempFile, destFileName, true);
                     }
+                    else
+                    {
+                        fileSystem.File.Delete(tempFile);
+                        throw new IOException($"Append to {destFileName} failed");
+                    }
                 }
             }
             catch

@@ -221,9 +221,9 @@ namespace Privaro.Net.HttpClient.Helpers
 
         /// <summary>
         /// The body is written to a temp file first, so the destination is touched only after the
-        /// copy and the length check succeed. On an exception the temp file is deleted and the
-        /// error is logged; a body that ends before its announced length (the client's own length
-        /// check throws) fails the integrity check too, any other error leaves the status unchanged.
+        /// copy and the length check succeed. On an exception the temp file is deleted, the error is
+        /// logged and the status becomes 999 with the exception message; a body that ends before
+        /// its announced length (the client's own length check throws) fails the integrity check.
         /// </summary>
         private async Task DownloadFileAsync(string destinationFileName, bool append, HttpResponseMessage httpResponseMessage)
         {
@@ -279,9 +279,10 @@ namespace Privaro.Net.HttpClient.Helpers
                 }
 
                 logger.LogError(ex, "HttpService DownloadFileAsync Exception : {Message}", ex.Message);
+                httpResponseMessage.StatusCode = (System.Net.HttpStatusCode)999;
+                httpResponseMessage.ReasonPhrase = ex.Message;
                 if (ex.InnerException is HttpIOException { HttpRequestError: HttpRequestError.ResponseEnded })
                 {
-                    httpResponseMessage.StatusCode = (System.Net.HttpStatusCode)999;
                     httpResponseMessage.ReasonPhrase = "Download integrity check failed";
                 }
             }

@@ -87,8 +87,10 @@ public class HttpService : HttpClient.HttpClientBase
                 foreach (var header in result.Headers)
                 {
                     var valueBuilder = new StringBuilder();
+                    // Several values of one header are joined as in HTTP, with ", " between them.
                     foreach (var v in header.Value)
                     {
+                        if (valueBuilder.Length > 0) valueBuilder.Append(", ");
                         valueBuilder.Append(v);
                     }
                     var h = new Header
