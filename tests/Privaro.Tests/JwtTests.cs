@@ -94,6 +94,24 @@ public class JwtTests
     }
 
     [Fact]
+    public void Sign_ins_during_a_revocation_of_all_sessions_stay_revocable()
+    {
+        var (auth, _) = NewAuthManager();
+        for (int round = 0; round < 20; round++)
+        {
+            string key = "user" + round;
+            var sessions = new System.Collections.Concurrent.ConcurrentBag<UserAuth>();
+            for (int i = 0; i < 300; i++) sessions.Add(auth.GetUserAuth(key, Claims, DateTime.UtcNow.AddSeconds(i), 60, Secret));
+            var signIns = Task.Run(() => { for (int i = 1; i <= 100; i++) sessions.Add(auth.GetUserAuth(key, Claims, DateTime.UtcNow.AddSeconds(-i), 60, Secret)); });
+            System.Threading.SpinWait.SpinUntil(() => sessions.Count > 320);
+            auth.RemoveAllUserAccess(key);
+            signIns.Wait();
+            auth.RemoveAllUserAccess(key);
+            Assert.DoesNotContain(sessions, s => auth.IsAccessTokenAuthorized(s.AccessToken));
+        }
+    }
+
+    [Fact]
     public async Task Distributed_sign_in_and_refresh_use_each_refresh_token_once()
     {
         var store = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));

@@ -10,7 +10,8 @@ using NLog;
 namespace Privaro.Security.Auth.Jwt.Managers;
 /// <summary>
 /// Refresh-token flow backed by a local cache plus an in-memory list of refresh tokens per user
-/// cache key, used for revoking sessions.
+/// cache key, used for revoking sessions. The lists are read and changed under a lock on the
+/// dictionary, so concurrent sign-ins, refreshes and revocations lose no refresh token.
 /// </summary>
 public class AuthManager : TokenManager, IAuthManager
 {
@@ -79,28 +80,31 @@ public class AuthManager : TokenManager, IAuthManager
     public void RemoveUniqueUserAccess(string expiredAccessToken, string cacheKey, int accessTokenTimeout = 5, int defaultClockSkew = 5)
     {
         // An unknown cache key skips the list work but the access token is still blocked below.
-        usersRefreshTokens.TryGetValue(cacheKey, out List<RefreshToken> refreshTokensOfUser);
-        if (refreshTokensOfUser != null)
+        lock (usersRefreshTokens)
         {
-            var keysToClear = refreshTokensOfUser.Where(rt => rt.AccessToken == expiredAccessToken).Select(x => x.Token ?? string.Empty).ToList();
+            usersRefreshTokens.TryGetValue(cacheKey, out List<RefreshToken> refreshTokensOfUser);
+            if (refreshTokensOfUser != null)
+            {
+                var keysToClear = refreshTokensOfUser.Where(rt => rt.AccessToken == expiredAccessToken).Select(x => x.Token ?? string.Empty).ToList();
 
-            if (keysToClear != null)
-            {
-                logger.Debug($"---- cache.Clear keys count: {keysToClear.Count}");
-                cache.Clear(keysToClear);
-            }
+                if (keysToClear != null)
+                {
+                    logger.Debug($"---- cache.Clear keys count: {keysToClear.Count}");
+                    cache.Clear(keysToClear);
+                }
 
-            var refreshTokensOfUserToKeep = refreshTokensOfUser.Where(rt => rt.AccessToken != expiredAccessToken).ToList();
-            if (refreshTokensOfUserToKeep.Count > 0)
-            {
-                logger.Debug($"-- usersRefreshTokens.TryUpdate cacheKey : {cacheKey}, newValue count: {refreshTokensOfUserToKeep.Count}, comparisonValue count: {refreshTokensOfUser.Count}");
-                // TryUpdate fails if the list was swapped meanwhile; the result is ignored.
-                usersRefreshTokens.TryUpdate(cacheKey, refreshTokensOfUserToKeep, refreshTokensOfUser);
-            }
-            else
-            {
-                logger.Debug("-- usersRefreshTokens.TryRemove cacheKey : " + cacheKey);
-                _ = usersRefreshTokens.TryRemove(cacheKey, out _);
+                var refreshTokensOfUserToKeep = refreshTokensOfUser.Where(rt => rt.AccessToken != expiredAccessToken).ToList();
+                if (refreshTokensOfUserToKeep.Count > 0)
+                {
+                    logger.Debug($"-- usersRefreshTokens.TryUpdate cacheKey : {cacheKey}, newValue count: {refreshTokensOfUserToKeep.Count}, comparisonValue count: {refreshTokensOfUser.Count}");
+                    // The lock keeps the list from being swapped meanwhile, so TryUpdate replaces it.
+                    usersRefreshTokens.TryUpdate(cacheKey, refreshTokensOfUserToKeep, refreshTokensOfUser);
+                }
+                else
+                {
+                    logger.Debug("-- usersRefreshTokens.TryRemove cacheKey : " + cacheKey);
+                    _ = usersRefreshTokens.TryRemove(cacheKey, out _);
+                }
             }
         }
 
@@ -116,21 +120,24 @@ public class AuthManager : TokenManager, IAuthManager
     /// </summary>
     public void RemoveAllUserAccess(string cacheKey, int accessTokenTimeout = 5, int defaultClockSkew = 5)
     {
-        usersRefreshTokens.TryGetValue(cacheKey, out List<RefreshToken> refreshTokensOfUser);
-        if (refreshTokensOfUser != null)
+        lock (usersRefreshTokens)
         {
-            var keysToClear = refreshTokensOfUser.Select(x => x.Token ?? string.Empty).ToList();
-            if (keysToClear != null)
+            usersRefreshTokens.TryGetValue(cacheKey, out List<RefreshToken> refreshTokensOfUser);
+            if (refreshTokensOfUser != null)
             {
-                logger.Debug($"---- cache.Clear keys count: {keysToClear.Count}");
-                cache.Clear(keysToClear);
+                var keysToClear = refreshTokensOfUser.Select(x => x.Token ?? string.Empty).ToList();
+                if (keysToClear != null)
+                {
+                    logger.Debug($"---- cache.Clear keys count: {keysToClear.Count}");
+                    cache.Clear(keysToClear);
+                }
+                logger.Debug("-- usersRefreshTokens.TryRemove cacheKey : " + cacheKey);
+                _ = usersRefreshTokens.TryRemove(cacheKey, out _);
+                int accessTokenCacheDuration = accessTokenTimeout + defaultClockSkew;
+                // Each session's access token is put on the block list for the same lifetime plus
+                // skew.
+                refreshTokensOfUser.ForEach(rt => { logger.Debug($"---- cache.Set revoked access token, duration: {DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration)}"); cache.Set(rt.AccessToken, rt.AccessToken, DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration)); });
             }
-            logger.Debug("-- usersRefreshTokens.TryRemove cacheKey : " + cacheKey);
-            _ = usersRefreshTokens.TryRemove(cacheKey, out _);
-            int accessTokenCacheDuration = accessTokenTimeout + defaultClockSkew;
-            // Each session's access token is put on the block list for the same lifetime plus
-            // skew.
-            refreshTokensOfUser.ForEach(rt => { logger.Debug($"---- cache.Set revoked access token, duration: {DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration)}"); cache.Set(rt.AccessToken, rt.AccessToken, DateTimeOffset.UtcNow.AddMinutes(accessTokenCacheDuration)); });
         }
     }
 
@@ -150,20 +157,23 @@ public class AuthManager : TokenManager, IAuthManager
             logger.Debug($"---- cache.Set refresh token, duration: {DateTimeOffset.UtcNow.AddMinutes(refreshTokenTimeout)}");
             cache.Set(refreshToken.Token, refreshToken, DateTimeOffset.UtcNow.AddMinutes(refreshTokenTimeout));
 
-            // The same list instance is mutated in place and then stored again.
-            usersRefreshTokens.TryGetValue(cacheKey, out List<RefreshToken> refreshTokens);
-            if (refreshTokens != null)
+            lock (usersRefreshTokens)
             {
-                logger.Debug("-- usersRefreshTokens add");
-                refreshTokens.Add(refreshToken);
+                // The same list instance is mutated in place and then stored again.
+                usersRefreshTokens.TryGetValue(cacheKey, out List<RefreshToken> refreshTokens);
+                if (refreshTokens != null)
+                {
+                    logger.Debug("-- usersRefreshTokens add");
+                    refreshTokens.Add(refreshToken);
+                }
+                else
+                {
+                    logger.Debug("-- usersRefreshTokens new");
+                    refreshTokens = new List<RefreshToken>() { refreshToken };
+                }
+                logger.Debug("-- usersRefreshTokens.AddOrUpdate cacheKey : " + cacheKey + ", refreshTokens count: " + refreshTokens.Count);
+                _ = usersRefreshTokens.AddOrUpdate(cacheKey, refreshTokens, (s, c) => refreshTokens);
             }
-            else
-            {
-                logger.Debug("-- usersRefreshTokens new");
-                refreshTokens = new List<RefreshToken>() { refreshToken };
-            }
-            logger.Debug("-- usersRefreshTokens.AddOrUpdate cacheKey : " + cacheKey + ", refreshTokens count: " + refreshTokens.Count);
-            _ = usersRefreshTokens.AddOrUpdate(cacheKey, refreshTokens, (s, c) => refreshTokens);
         }
     }
 
@@ -174,12 +184,15 @@ public class AuthManager : TokenManager, IAuthManager
     /// </summary>
     private void RefreshCache(string cacheKey, string refreshToken, string accessToken, DateTime now, int graceAccessTokenTimeout = 30)
     {
-        usersRefreshTokens.TryGetValue(cacheKey, out List<RefreshToken> refreshTokens);
-        if (refreshTokens != null)
+        lock (usersRefreshTokens)
         {
-            refreshTokens = refreshTokens.Where(rt => rt.Token != refreshToken && rt.ExpireAt >= now).ToList();
-            logger.Debug("-- usersRefreshTokens.AddOrUpdate cacheKey : " + cacheKey + ", refreshTokens count: " + refreshTokens.Count);
-            _ = usersRefreshTokens.AddOrUpdate(cacheKey, refreshTokens, (s, c) => refreshTokens);
+            usersRefreshTokens.TryGetValue(cacheKey, out List<RefreshToken> refreshTokens);
+            if (refreshTokens != null)
+            {
+                refreshTokens = refreshTokens.Where(rt => rt.Token != refreshToken && rt.ExpireAt >= now).ToList();
+                logger.Debug("-- usersRefreshTokens.AddOrUpdate cacheKey : " + cacheKey + ", refreshTokens count: " + refreshTokens.Count);
+                _ = usersRefreshTokens.AddOrUpdate(cacheKey, refreshTokens, (s, c) => refreshTokens);
+            }
         }
 
         if (cache.Get<RefreshToken>(refreshToken) != null)
