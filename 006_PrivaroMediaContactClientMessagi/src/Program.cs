@@ -110,7 +110,7 @@ namespace Privaro.MediaContact.Client.Messaging
 
             #region HttpClientFactory
             services.AddHttpClient("PrivaroMediaContactClientMessaging")
-                .ConfigurePrimaryHttpMessageHandler(serviceProvider => services.BuildServiceProvider().GetRequiredService<IHttpClientHandlerHelper>().GetHttpClientHandler());
+                .ConfigurePrimaryHttpMessageHandler(serviceProvider => serviceProvider.GetRequiredService<IHttpClientHandlerHelper>().GetHttpClientHandler());
             #endregion
 
             #region RsaHelper

@@ -34,9 +34,8 @@ namespace Privaro.MediaContact.Client.Messaging.Helpers
             {
                 var rootSystemFolder = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\WOW6432Node\Privaro\MediaContact Client\Current Version", "RootSystemFolder", "");
 
-                // A missing value reads as "", which still yields \MCC\MediaContact, a path rooted
-                // at the current drive, so the temp fallback is not used.
-                if (rootSystemFolder != null)
+                // A missing key reads as null and a missing value as ""; both use the temp fallback.
+                if (!string.IsNullOrEmpty(rootSystemFolder?.ToString()))
                 {
                     logFolder = string.Format(@"{0}\MCC\MediaContact", rootSystemFolder.ToString());
                 }

@@ -65,9 +65,9 @@ namespace Privaro.MediaContact.Client.Messaging.Services
 
                 var connectingTask = CreateSignalRConnectionTask(this.signalRConnectionToken);
 
-                // Blocks the host thread until shutdown; the connection runs on its own Task.Run
-                // thread meanwhile.
-                stoppingToken.WaitHandle.WaitOne();
+                // Waits, without blocking the host's thread, until shutdown; the connection runs on
+                // its own Task.Run thread meanwhile.
+                await Task.Delay(Timeout.Infinite, stoppingToken).ContinueWith(t => { });
                 // Cancelling releases the worker's wait so that it can disconnect before this
                 // method returns.
                 this.signalRConnectionToken.Cancel();
@@ -96,8 +96,8 @@ namespace Privaro.MediaContact.Client.Messaging.Services
                 using var scope = this.serviceScopeFactory.CreateScope();
                 var signalRApi = scope.ServiceProvider.GetService<ISignalRConnectionApi>();
 
-                // ConnectAsync and DisconnectAsync are not awaited, so this thread does not wait
-                // for them to complete.
+                // ConnectAsync is not awaited, so this thread does not wait for it to complete;
+                // DisconnectAsync is waited for before the scope is disposed.
                 signalRApi?.ConnectAsync();
                 ct.WaitHandle.WaitOne();
 
@@ -106,7 +106,7 @@ namespace Privaro.MediaContact.Client.Messaging.Services
                     return;
                 }
 
-                signalRApi.DisconnectAsync();
+                signalRApi.DisconnectAsync().Wait();
             }, cancellationTokenSource.Token);
         }
 
