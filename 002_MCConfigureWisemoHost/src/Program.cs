@@ -59,8 +59,9 @@ namespace MCConfigureWisemoHost
           result = true;
         }
       }
-      catch
+      catch (Exception ee)
       {
+        LogException("Error StopWisemoHostService : " + ee.Message);
       }
       return result;
     }

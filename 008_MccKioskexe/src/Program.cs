@@ -180,11 +180,11 @@ namespace MccKiosk.exe
 						String client_root = null;
 						{
 							StringBuilder sb_association_id = new StringBuilder(50);
-							client_root = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Privaro\MediaContact Client\Current Version", "RootSystemFolder", @"C:\MediaContact").ToString();
+							client_root = (Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Privaro\MediaContact Client\Current Version", "RootSystemFolder", @"C:\MediaContact") ?? @"C:\MediaContact").ToString();
 							// The kiosk refuses to start when the client profile has no
 							// AssociationId. The root folder defaults to C:\MediaContact when the
-							// registry value is missing. Exceptions here are swallowed, and the
-							// start goes on.
+							// registry key or value is missing. Exceptions here are swallowed, and
+							// the start goes on.
 							GetPrivateProfileString("ClientInfos", "AssociationId", "", sb_association_id, 50, Path.Combine(client_root, @"MCC\MediaContact\Config\mcclientprofile.ini"));
 							if (sb_association_id.Length == 0)
 							{
