@@ -336,6 +336,7 @@ namespace Privaro.WinForms
                         {
                             _diskName = drivesListForm.GetSeletedDrive();
                         }
+                        drivesListForm.Dispose();
                         break;
 
                     case BrowserTypeEnum.Network:

@@ -61,9 +61,12 @@ namespace Privaro.WinForms
             if (cellBounds.Contains(pointClient))
             {
                 int i1 = _imgWidth + 4;
+                // The strip lies where the cell's alignment puts it, centred by default.
+                int left = cellBounds.X + GetContentBounds(rowIndex).X;
                 // Each picture owns a slot _imgWidth + 4 pixels wide, so with 16-pixel pictures a
-                // pointer 45 pixels right of the cell's left edge gives 45 / 20 = 2.
-                int index = (pointClient.X - cellBounds.X) / i1;
+                // pointer 45 pixels right of the strip's left edge gives 45 / 20 = 2; left of the
+                // strip nothing counts as pointed at.
+                int index = pointClient.X < left ? -1 : (pointClient.X - left) / i1;
                 // The cell is redrawn only when the pointed picture changes or the pointer sits on
                 // the top or bottom pixel row.
                 if (_selectedImageIndex != index
@@ -78,7 +81,7 @@ namespace Privaro.WinForms
                         // With _empty set, the index is still tracked but no outline is drawn.
                         if (!_empty && index >= 0 && index < _imgCount)
                         {
-                            Rectangle rect = new Rectangle(_selectedImageIndex * i1 + cellBounds.X, cellBounds.Y + (cellBounds.Height - _imgHeight - 5) / 2, _imgWidth + 3, _imgHeight + 3);
+                            Rectangle rect = new Rectangle(_selectedImageIndex * i1 + left, cellBounds.Y + (cellBounds.Height - _imgHeight - 5) / 2, _imgWidth + 3, _imgHeight + 3);
                             graphics.DrawRectangle(Pens.Red, rect);
                         }
                     }

@@ -197,7 +197,8 @@ namespace Privaro.WinForms
                     // cell by position (a cut row's cells report ColumnIndex -1 under Mono). The
                     // source row must come from a grid with a matching column layout, or the
                     // position can fall outside the new row.
-                    using (DataGridViewRow row = this.Rows[rowIndex = this.Rows.Add()])
+                    // The new row belongs to the grid, so it is not disposed here.
+                    DataGridViewRow row = this.Rows[rowIndex = this.Rows.Add()];
                     {
                         foreach (DataGridViewCell cell in l.Cells)
                         {
@@ -547,9 +548,8 @@ namespace Privaro.WinForms
         /// <param name="resizable"></param>
         public void ChangeColumnHeader(int columnIndex, string tooltip, System.Drawing.Image image, int width, DataGridViewTriState resizable)
         {
-            // The header cell is disposed when the using block ends, after it has been assigned to
-            // the column.
-            using (DGVColumnHeader headerCell = new DGVColumnHeader(image))
+            // The header cell is kept by the column, so it is not disposed here.
+            DGVColumnHeader headerCell = new DGVColumnHeader(image);
             {
                 
                 // mettre le texte de l'entete à vide
@@ -606,10 +606,10 @@ namespace Privaro.WinForms
         /// <param name="useTagRowAsVisible">Copier uniquement les lignes visibles ayant Tag = True </param>
         public void ExportToCSV(string saveFileName, bool selectedLinesOnly, bool visibleColumnsOnly, bool useTagRowAsVisible)
         {
-            // The file is written in Windows code page 1250 and overwrites any existing file. The
+            // The file is written in Windows code page 1252 and overwrites any existing file. The
             // separator is ";" and fields are not quoted, so a value that holds ";" or a line
             // break shifts the columns of that row.
-            using (StreamWriter writer = new StreamWriter(saveFileName, false, System.Text.Encoding.GetEncoding(1250)))
+            using (StreamWriter writer = new StreamWriter(saveFileName, false, System.Text.Encoding.GetEncoding(1252)))
             {
                 string newLine = "\r\n";
                 string sep = ";";
@@ -646,7 +646,7 @@ namespace Privaro.WinForms
                 for (int r = 0; r < this.Rows.Count; r++)
                 {
                     // on teste la variable tag pour savoir si la ligne est visible (cf gestion des colones fixes et filtre stock & client)
-                    if (!useTagRowAsVisible || this.Rows[r].Tag == null || this.Rows[r].Tag.GetType() != typeof(bool) || !this.Rows[r].Tag.Equals(false))
+                    if ((!selectedLinesOnly || this.Rows[r].Selected) && (!useTagRowAsVisible || this.Rows[r].Tag == null || this.Rows[r].Tag.GetType() != typeof(bool) || !this.Rows[r].Tag.Equals(false)))
                     {
                         String str = "";
                         for (int cCol = 0; cCol < this.Columns.Count; cCol++)
@@ -732,7 +732,7 @@ namespace Privaro.WinForms
             for (int r = 0; r < this.Rows.Count; r++)
             {
                 // on teste la variable tag pour savoir si la ligne est visible (cf gestion des colones fixes et filtre stock & client)
-                if (!useTagRowAsVisible || this.Rows[r].Tag == null || this.Rows[r].Tag.GetType() != typeof(bool) || !this.Rows[r].Tag.Equals(false))
+                if ((!selectedLinesOnly || this.Rows[r].Selected) && (!useTagRowAsVisible || this.Rows[r].Tag == null || this.Rows[r].Tag.GetType() != typeof(bool) || !this.Rows[r].Tag.Equals(false)))
                 {
                     XmlElement xmlLine = xmlPacket.CreateElement("Row");
                     xmlPacket.DocumentElement.AppendChild(xmlLine);
@@ -829,7 +829,7 @@ namespace Privaro.WinForms
                 for (int r = 0; r < this.Rows.Count; r++)
                 {
                     // on teste la variable tag pour savoir si la ligne est visible (cf gestion des colones fixes et filtre stock & client)
-                    if (!useTagRowAsVisible || this.Rows[r].Tag == null || this.Rows[r].Tag.GetType() != typeof(bool) || !this.Rows[r].Tag.Equals(false))
+                    if ((!selectedLinesOnly || this.Rows[r].Selected) && (!useTagRowAsVisible || this.Rows[r].Tag == null || this.Rows[r].Tag.GetType() != typeof(bool) || !this.Rows[r].Tag.Equals(false)))
                     {
                         String str = "";
                         for (int c = 0; c < this.Columns.Count; c++)

@@ -99,7 +99,8 @@ namespace Privaro.WinForms
 			// draw image
 			if(Items[e.Index] is ImageComboItem)
 			{
-				using(ImageComboItem imgCombo = (ImageComboItem)Items[e.Index])
+				// The item stays in the list, so it is not disposed here.
+				ImageComboItem imgCombo = (ImageComboItem)Items[e.Index];
 				{
 					if (imgCombo.Image != null)
 					{
@@ -128,6 +129,7 @@ namespace Privaro.WinForms
 					txtRect,
 					sf);
 
+				sf.Dispose();
 				sb.Dispose();
 			}
 		}

@@ -106,8 +106,9 @@ namespace Privaro.WinForms
     }
 
     /// <summary>
-    /// Returns an empty string when neither condition is chosen. With both chosen the output has
-    /// five fields, e.g. "&gt;␜5␜|␜&lt;␜2", which SetData reads back.
+    /// Returns an empty string when neither condition is chosen. With the second chosen the output
+    /// has five fields, e.g. "&gt;␜5␜|␜&lt;␜2", or "␜␜|␜&lt;␜2" with a blank first condition,
+    /// which SetData reads back.
     /// </summary>
     public string GetData()
     {
@@ -122,9 +123,9 @@ namespace Privaro.WinForms
       if (uxComparer2ComboBox.SelectedIndex > 0)
       {
         // The joiner follows whichever radio button is checked, even when the first condition is
-        // blank.
+        // blank; that condition then stands as two empty fields.
         filter = string.Format("{0}{1}{2}{3}{4}{5}{6}",
-          filter, 
+          filter.Length > 0 ? filter : FileSeparator.ToString(), 
           FileSeparator,
           uxAndRadioButton.Checked ? '&' : '|',
           FileSeparator,

@@ -25,7 +25,7 @@ namespace Privaro.WinForms
     {
       InitializeComponent();
 
-      _contextMenuStrip = new ContextMenuStrip();
+      _contextMenuStrip = new ContextMenuStrip(components);
       _contextMenuStrip.Font = new Font(FontFamily.GenericSansSerif, 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(1)));
 
       // Holds copies of DisplayMenuItems; it is never shown and only feeds the menu built on each
@@ -84,7 +84,8 @@ namespace Privaro.WinForms
     private void uxMenuButton_Click(object sender, EventArgs e)
     {
       // Rebuilt on every click from the holder. Only top-level entries titled "-" become
-      // separators, and each entry must be a ToolStripMenuItem or the cast throws.
+      // separators, and each entry must be a ToolStripMenuItem or the cast throws. An entry with
+      // children gets copies of them and, as in the holder, no click handler of its own.
       _contextMenuStrip.Items.Clear();
       foreach (var item in _selectedToolStripMenuItem.DropDownItems)
       {
@@ -101,7 +102,11 @@ namespace Privaro.WinForms
           temp.Image = menuItem.Image;
           temp.Name = menuItem.Name;
           temp.Enabled = menuItem.Enabled;
-          temp.Click += new EventHandler(MenuItem_Clicked);
+          if (!menuItem.HasDropDownItems) temp.Click += new EventHandler(MenuItem_Clicked);
+          foreach (ToolStripMenuItem child in menuItem.DropDownItems)
+          {
+            AddMenuItemAndSetEventHandler(temp, child);
+          }
           _contextMenuStrip.Items.Add(temp);
         }
       }

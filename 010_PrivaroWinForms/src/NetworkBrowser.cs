@@ -76,6 +76,8 @@ namespace Privaro.WinForms
 			{
 				Win32API.Shell32.BROWSEINFO bi = new Win32API.Shell32.BROWSEINFO();
 				IntPtr pszDisplayName = Marshal.AllocHGlobal(MAX_PATH);
+				// An empty name until the dialog writes one, so a cancel reads "".
+				Marshal.WriteInt16(pszDisplayName, 0);
 				bi.pidlRoot = pidlRoot;
 				bi.hwndOwner = hwndOwner;
 				bi.pszDisplayName = pszDisplayName;

@@ -34,7 +34,7 @@ namespace Privaro.Winforms
             components = new System.ComponentModel.Container();
             var toolTip = new ToolTip(components);
             toolTip.SetToolTip(uxCloseButton, Strings.strCloseSearchToolbar);
-            _searchChangedTimer = new Timer();
+            _searchChangedTimer = new Timer(components);
             _searchChangedTimer.Tick += searchChangedTimeUp;
             // Delay in milliseconds. Typing "abc" quickly raises a single search 1.5 s after the
             // last key, not three searches.
@@ -101,8 +101,10 @@ namespace Privaro.Winforms
             // Stopping first makes the timer fire once per pause rather than repeatedly.
             _searchChangedTimer.Stop();
             _searchChangedTimer.Enabled = false;
-            OnSearchChanged(uxToFindTextBox.Text, uxColumnsComboBox.SelectedValue.ToString(),
-                            SearchDirection.None);
+            // The columns may have been reloaded with none selected while the timer ran.
+            if (uxColumnsComboBox.SelectedValue != null)
+                OnSearchChanged(uxToFindTextBox.Text, uxColumnsComboBox.SelectedValue.ToString(),
+                                SearchDirection.None);
         }
 
         /// <summary>

@@ -32,9 +32,9 @@ namespace Privaro.WinForms
     #endregion
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (_components != null))
+            if (disposing && (components != null))
             {
-                _components.Dispose();
+                components.Dispose();
             }
             base.Dispose(disposing);
         }

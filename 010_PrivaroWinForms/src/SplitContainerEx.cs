@@ -98,10 +98,9 @@ namespace Privaro.WinForms
                     _maximizedImage = _imageList.Images[0];
                     _minimizedImage = _imageList.Images[1];
                 }
-                // Both buttons get the expanded image even when a pane is minimized. The minimized
-                // image is only applied again by the next refresh.
-                _panel1MinimizeToolStripButton.Image = _maximizedImage;
-                _panel2MinimizeToolStripButton.Image = _maximizedImage;
+                // Each button gets the image of its pane's state in the new size.
+                _panel1MinimizeToolStripButton.Image = _panel1Minimized ? _minimizedImage : _maximizedImage;
+                _panel2MinimizeToolStripButton.Image = _panel2Minimized ? _minimizedImage : _maximizedImage;
                 UpdateRenderMode(); 
             }
         }
@@ -256,12 +255,12 @@ namespace Privaro.WinForms
         [Description("Texte de la barre de titre du panneau de gauche ou d'en haut.")]
         public String Panel1ToolStripText
         {
-            get { return _panel1ToolStripLabel.Text; }
+            get { return _panel1ToolStripLabel.Text.Replace("&&", "&"); }
             set
             {
                 // A single ampersand would be shown as a mnemonic underline on the next character,
-                // so each one is doubled to display it literally. The getter returns the doubled
-                // form, so reading the value and setting it back doubles the ampersands again.
+                // so each one is doubled to display it literally. The getter undoes the doubling,
+                // so reading the value and setting it back gives the same title.
                 _panel1ToolStripLabel.Text = value.Replace("&","&&");
                 // Re-run the bar layout, because the label width is derived from the other items'
                 // widths and the text change may alter them.
@@ -368,7 +367,7 @@ namespace Privaro.WinForms
         [Description("Texte de la barre de titre du panneau de droite ou d'en bas.")]
         public String Panel2ToolStripText
         {
-            get { return _panel2ToolStripLabel.Text; }
+            get { return _panel2ToolStripLabel.Text.Replace("&&", "&"); }
             set
             {
                 _panel2ToolStripLabel.Text = value.Replace("&", "&&");
@@ -504,7 +503,7 @@ namespace Privaro.WinForms
             else
             {
                 if (_panel1ToolStrip.Height>40) 
-                    _panel1ToolStripLabel.Height = _panel1ToolStrip.Height - _rightPanel1ToolStripLabel.Height - _panel1MinimizeToolStripButton.Height - (_icon1ToolStripButton.Visible ? _icon1ToolStripButton.Width : 0) - 10;
+                    _panel1ToolStripLabel.Height = _panel1ToolStrip.Height - _rightPanel1ToolStripLabel.Height - _panel1MinimizeToolStripButton.Height - (_icon1ToolStripButton.Visible ? _icon1ToolStripButton.Height : 0) - 10;
             }
         }
 
@@ -518,7 +517,7 @@ namespace Privaro.WinForms
             else
             {
                 if (_panel2ToolStrip.Height > 40)
-                    _panel2ToolStripLabel.Height = _panel2ToolStrip.Height - _rightPanel2ToolStripLabel.Height - _panel2MinimizeToolStripButton.Height - (_icon2ToolStripButton.Visible ? _icon2ToolStripButton.Width : 0) - 10;
+                    _panel2ToolStripLabel.Height = _panel2ToolStrip.Height - _rightPanel2ToolStripLabel.Height - _panel2MinimizeToolStripButton.Height - (_icon2ToolStripButton.Visible ? _icon2ToolStripButton.Height : 0) - 10;
             }
         }
 
@@ -744,6 +743,12 @@ namespace Privaro.WinForms
             else
             {
                 _panel2ToolStripLabel.AutoSize = false;
+                _panel1ToolStrip.RenderMode = ToolStripRenderMode.ManagerRenderMode;
+                _panel1ToolStrip.ResetBackColor();
+                _panel1ToolStripLabel.ResetBackColor();
+                _panel2ToolStrip.RenderMode = ToolStripRenderMode.ManagerRenderMode;
+                _panel2ToolStrip.ResetBackColor();
+                _panel2ToolStripLabel.ResetBackColor();
                 _panel1ToolStrip.ImageScalingSize = new Size(16, 16);
                 _panel1ToolStrip.Height = _splitContainer.Panel1MinSize;
                 _panel1ToolStripLabel.AutoToolTip = false;

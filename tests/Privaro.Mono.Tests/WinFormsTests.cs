@@ -180,6 +180,15 @@ namespace Privaro.Mono.Tests
                 Assert.Equal(filter, number.GetData());
             }
             using (var number = new ListViewExFilterForm(ListviewEx.ColumnType.Numeric))
+            using (var again = new ListViewExFilterForm(ListviewEx.ColumnType.Numeric))
+            {
+                // Only the second condition chosen.
+                Find<ComboBox>(number, "uxComparer2ComboBox").SelectedValue = "<";
+                Find<TextBox>(number, "uxValue2TextBox").Text = "9";
+                again.SetData(number.GetData());
+                Assert.Equal(string.Join(sep, "", "", "&", "<", "9"), again.GetData());
+            }
+            using (var number = new ListViewExFilterForm(ListviewEx.ColumnType.Numeric))
             {
                 // A text comparator is not offered for numbers.
                 number.SetData(string.Join(sep, "LIKE", "x"));
@@ -260,6 +269,13 @@ namespace Privaro.Mono.Tests
                 button.PerformClick();
                 Assert.False(split.Panel1Minimized);
                 Assert.Equal(new[] { "collapse", "expand", "collapse" }, events);
+
+                split.Panel1ToolStripText = "R & D";
+                split.Panel1ToolStripText = split.Panel1ToolStripText;
+                split.Panel2ToolStripText = "Q & A";
+                split.Panel2ToolStripText = split.Panel2ToolStripText;
+                Assert.Equal("R & D", split.Panel1ToolStripText);
+                Assert.Equal("Q & A", split.Panel2ToolStripText);
             }
         }
 
@@ -271,7 +287,9 @@ namespace Privaro.Mono.Tests
             {
                 form.Controls.Add(menu);
                 form.Show();
-                menu.DisplayMenuItems = new List<ToolStripMenuItem> { new ToolStripMenuItem("Open") { Name = "open" }, new ToolStripMenuItem("-"), new ToolStripMenuItem("Close") { Name = "close" } };
+                var more = new ToolStripMenuItem("More") { Name = "more" };
+                more.DropDownItems.Add(new ToolStripMenuItem("Sub") { Name = "sub" });
+                menu.DisplayMenuItems = new List<ToolStripMenuItem> { new ToolStripMenuItem("Open") { Name = "open" }, new ToolStripMenuItem("-"), new ToolStripMenuItem("Close") { Name = "close" }, more };
                 var chosen = new List<object>();
                 menu.OnSelectedMenuItem += (sender, e) => chosen.Add(sender);
                 Find<Button>(menu, "uxMenuButton").PerformClick();
@@ -280,6 +298,13 @@ namespace Privaro.Mono.Tests
                 strip.Items[2].PerformClick();
                 Assert.Single(chosen);
                 Assert.Equal("close", ((ToolStripMenuItem)chosen[0]).Name);
+
+                Find<Button>(menu, "uxMenuButton").PerformClick();
+                var parent = (ToolStripMenuItem)strip.Items[3];
+                parent.PerformClick();
+                Assert.Single(chosen);
+                parent.DropDownItems[0].PerformClick();
+                Assert.Equal("sub", ((ToolStripMenuItem)chosen[1]).Name);
                 strip.Close();
             }
         }
@@ -310,6 +335,10 @@ namespace Privaro.Mono.Tests
                 var csv = Path.Combine(dir, "rows.csv");
                 grid.ExportToCSV(csv, false, true, false);
                 Assert.Equal("Name;Value\r\nalpha;1\r\nbeta;tip\r\nhidden;3\r\n", File.ReadAllText(csv));
+                grid.Rows[0].Cells[0].Value = "crème brûlée";
+                grid.ExportToCSV(csv, false, true, false);
+                Assert.StartsWith("Name;Value\r\ncrème brûlée;1\r\n", File.ReadAllText(csv, System.Text.Encoding.GetEncoding(1252)));
+                grid.Rows[0].Cells[0].Value = "alpha";
 
                 var xml = Path.Combine(dir, "rows.xml");
                 grid.ExportToXML(xml, "Stock", false, true, true);
@@ -412,9 +441,12 @@ namespace Privaro.Mono.Tests
                     Application.DoEvents();
                     return cell.SelectedImageIndex;
                 }
-                Assert.Equal(0, Pointed(5));
-                Assert.Equal(2, Pointed(45));
-                Assert.Equal(-1, Pointed(70));
+                // The strip, 60 of 100 pixels, is centred in the cell: pixels 20 to 80.
+                Assert.Equal(-1, Pointed(5));
+                Assert.Equal(0, Pointed(25));
+                Assert.Equal(1, Pointed(45));
+                Assert.Equal(2, Pointed(75));
+                Assert.Equal(-1, Pointed(90));
             }
         }
 
@@ -456,7 +488,10 @@ namespace Privaro.Mono.Tests
             using (var image = new Bitmap(16, 16))
             {
                 using (var g = Graphics.FromImage(image)) g.Clear(Color.Red);
-                combo.Items.Add(new ImageComboItem { Item = "red", Image = image });
+                var item = new ImageComboItem { Item = "red", Image = image };
+                bool disposed = false;
+                item.Disposed += (sender, e) => disposed = true;
+                combo.Items.Add(item);
                 Assert.Equal(DrawMode.OwnerDrawFixed, ((ComboBox)combo).DrawMode);
 
                 using (var canvas = new Bitmap(120, 16))
@@ -465,6 +500,7 @@ namespace Privaro.Mono.Tests
                     Call(combo, "OnDrawItem", new DrawItemEventArgs(g, combo.Font, new Rectangle(0, 0, 120, 16), 0, DrawItemState.None));
                     Assert.Equal(Color.Red.ToArgb(), canvas.GetPixel(8, 8).ToArgb());
                     Assert.NotEqual(Color.Red.ToArgb(), canvas.GetPixel(100, 8).ToArgb());
+                    Assert.False(disposed);
                 }
             }
         }
