@@ -274,8 +274,7 @@ namespace FTPSecure
                         // files.
                         if (!file.IsDirectory )
                         {
-                            bool matched = pattern.IsMatch(file.Name);
-                            if (matched)
+                            if (pattern.IsMatch(file.Name))
                                 _files.Add(file.FullName);
                         }
                     }
