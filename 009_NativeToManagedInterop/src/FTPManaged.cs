@@ -74,11 +74,11 @@ namespace NativeToManagedInterop
         /// false, not a four-byte BOOL.
         /// </summary>
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-        public bool ListFiles(string host, int port, string userName, string password, string localFileName, string hostFileName, ref string files, ref ValueType filesCount, ref string errorMessage)
+        public bool ListFiles(string host, int port, string userName, string password, string folder, string fileName, ref string files, ref ValueType filesCount, ref string errorMessage)
         {
             SFTP sFTP = new SFTP(host, port, userName, password);
             int i;
-            bool result = sFTP.ListFiles(localFileName, hostFileName);
+            bool result = sFTP.ListFiles(folder, fileName);
             // On failure filesCount and files are left unchanged.
             if (!result)
                 errorMessage = sFTP.ErrorMessage;
