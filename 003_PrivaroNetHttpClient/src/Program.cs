@@ -59,8 +59,8 @@ namespace Privaro.Net.HttpClient
         {
           webBuilder.ConfigureKestrel((context, options) =>
           {
-            var ServerPort = context.Configuration.GetValue<int>(CONF_SERVERPORT);
-            options.ListenLocalhost(ServerPort, o => o.Protocols = HttpProtocols.Http2);
+            var serverPort = context.Configuration.GetValue<int>(CONF_SERVERPORT);
+            options.ListenLocalhost(serverPort, o => o.Protocols = HttpProtocols.Http2);
           });
 
           webBuilder.Configure((context, app) =>
@@ -107,8 +107,8 @@ namespace Privaro.Net.HttpClient
 
         if (HttpClientHandlerHelper.CredentialsDefined(username, password))
         {
-          var credentialdByte = Encoding.Default.GetBytes(username + ":" + password);
-          var credentialBase64 = Convert.ToBase64String(credentialdByte);
+          var credentialBytes = Encoding.Default.GetBytes(username + ":" + password);
+          var credentialBase64 = Convert.ToBase64String(credentialBytes);
           httpClient.DefaultRequestHeaders.ProxyAuthorization = new System.Net.Http.Headers.AuthenticationHeaderValue(@"Basic", credentialBase64);
         }
 

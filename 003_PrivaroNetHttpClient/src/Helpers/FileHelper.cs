@@ -125,8 +125,7 @@ public class FileHelper : IFileHelper
     {
         try
         {
-            var longCount = fileSystem.FileInfo.New(filename).Length;
-            return longCount.ToString();
+            return fileSystem.FileInfo.New(filename).Length.ToString();
         }
         catch
         {
