@@ -29,7 +29,7 @@ namespace MCActivity
             if (args.Length > 0)
             {
                 //args = Without Log
-                bool NoLog = true;
+                bool noLog = true;
 
                 for (int i = 0; i < args.Length; i++)
                 {
@@ -37,12 +37,12 @@ namespace MCActivity
                     // three characters; the match ignores case, so "-l:" also selects logging.
                     if (args[i].Length >= 3 && string.Compare(args[i].Substring(0, 3), "-L:", true) == 0)
                     {
-                        NoLog = false;
+                        noLog = false;
                         break;
                     }
                 }
 
-                if (NoLog)
+                if (noLog)
                 {
                     if (!ActivityForm.ShowPrevInstanceIfExists(MCActivity.Resources.Strings.ApplicationClientTitle, true))
                     {
