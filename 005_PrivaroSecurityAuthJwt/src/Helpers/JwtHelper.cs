@@ -58,8 +58,8 @@ public class JwtHelper : IJwtHelper
         if (!string.IsNullOrEmpty(currentAccessToken))
         {
             var cache = context.HttpContext.RequestServices.GetRequiredService<ICacheManager>();
-            string alreadyDeconnectedAccessToken = cache.Get<string>(currentAccessToken);
-            if (alreadyDeconnectedAccessToken != null)
+            string revokedAccessToken = cache.Get<string>(currentAccessToken);
+            if (revokedAccessToken != null)
             {
                 context.Fail("Unauthorized");
             }

@@ -17,8 +17,7 @@ public class TokenManager : ITokenManager
 
     public IEnumerable<Claim> GetClaims(string token, string secretTokenKey)
     {
-        var dt = DecodeJwtToken(token, secretTokenKey);
-        return dt.Item1.Claims;
+        return DecodeJwtToken(token, secretTokenKey).Item1.Claims;
     }
     protected virtual string GetAccessToken(IEnumerable<Claim> claims, DateTime now, string secretTokenKey, int accessTokenTimeout)
     {
@@ -27,7 +26,7 @@ public class TokenManager : ITokenManager
         {
             Subject = new ClaimsIdentity(claims),
             Expires = now.AddMinutes(accessTokenTimeout),
-            SigningCredentials = new SigningCredentials(new SymmetricSecurityKey(GetSecret(secretTokenKey)), "http://www.w3.org/2001/04/xmldsig-more#hmac-sha256")
+            SigningCredentials = new SigningCredentials(new SymmetricSecurityKey(GetSecret(secretTokenKey)), SecurityAlgorithms.HmacSha256Signature)
         };
         var token = tokenHandler.CreateToken(tokenDescriptor);
         var accessToken = tokenHandler.WriteToken(token);
