@@ -21,7 +21,7 @@ namespace Privaro.MediaContact.Client.Messaging.Helpers
             this.configurationHelper = configurationHelper;
         }
 
-        private WebProxy? getMediaContactProxy()
+        private WebProxy? GetMediaContactProxy()
         {
             WebProxy? mediaContactProxy = null;
             string proxyUrl = this.configurationHelper.GetProxyUrl();
@@ -46,7 +46,7 @@ namespace Privaro.MediaContact.Client.Messaging.Helpers
 
         public HttpClientHandler GetHttpClientHandler()
         {
-            WebProxy? proxy = this.getMediaContactProxy();
+            WebProxy? proxy = this.GetMediaContactProxy();
 
             if (proxy != null)
             {
