@@ -25,9 +25,9 @@ namespace Privaro.Cache.Managers
             return value;
         }
 
-        public void Set<T>(string key, T value, DateTimeOffset duration) where T : class
+        public void Set<T>(string key, T value, DateTimeOffset absoluteExpiration) where T : class
         {
-            cache.Set(key, value, duration);
+            cache.Set(key, value, absoluteExpiration);
         }
 
         public void Set<T>(string key, T value) where T : class

@@ -9,10 +9,7 @@ namespace Privaro.Cache.Managers
     public interface ICacheManager
     {
         T Get<T>(string key) where T : class;
-        /// <summary>
-        /// duration is an absolute expiry moment, not a length of time.
-        /// </summary>
-        void Set<T>(string key, T value, DateTimeOffset duration) where T : class;
+        void Set<T>(string key, T value, DateTimeOffset absoluteExpiration) where T : class;
         void Set<T>(string key, T value) where T : class;
         void Clear(string key);
         void Clear(List<string> keys);
