@@ -51,12 +51,12 @@ namespace MccKiosk.exe
 					{
 						try
 						{
-							EventWaitHandle ex;
+							EventWaitHandle stopEvent;
 							// Signals the running kiosk through its named stop event. If the event
 							// cannot be opened, no kiosk is listening, so the scheduled stop is
 							// reported here instead.
-							if ((ex = EventWaitHandle.OpenExisting(@"Global\MCKioskStopEvent")) != null)
-								ex.Set();
+							if ((stopEvent = EventWaitHandle.OpenExisting(@"Global\MCKioskStopEvent")) != null)
+								stopEvent.Set();
 						}
 						catch (Exception)  // mcc crash or self stop
 						{
@@ -109,21 +109,21 @@ namespace MccKiosk.exe
 						if (arg == "-lock")
 						{
 							//Force display of .pps .ppsm .ppsx: PPSVIEW => /f
-							String k = null;
-							String kc = null;
-							String[] kk = { ".pps", ".ppsm", ".ppsx" };
-							foreach (String kk1 in kk)
+							String progId = null;
+							String showCommand = null;
+							String[] extensions = { ".pps", ".ppsm", ".ppsx" };
+							foreach (String extension in extensions)
 							{
 								try {
 									// Follows extension to ProgID to the Show command and inserts
 									// /s /f only while the plain quoted form is present. Running
 									// -lock again therefore does not add the flags twice.
-									if ((k = (String)Microsoft.Win32.Registry.GetValue(@"HKEY_CLASSES_ROOT\" + kk1, null, null)) != null &&
-										(kc = (String)Microsoft.Win32.Registry.GetValue(@"HKEY_CLASSES_ROOT\" + k + @"\shell\Show\command", null, null)) != null &&
-										kc.Contains(@"pptview.exe """))
+									if ((progId = (String)Microsoft.Win32.Registry.GetValue(@"HKEY_CLASSES_ROOT\" + extension, null, null)) != null &&
+										(showCommand = (String)Microsoft.Win32.Registry.GetValue(@"HKEY_CLASSES_ROOT\" + progId + @"\shell\Show\command", null, null)) != null &&
+										showCommand.Contains(@"pptview.exe """))
 									{
-										kc = kc.Replace(@"pptview.exe """, @"pptview.exe /s /f """);
-										Microsoft.Win32.Registry.SetValue(@"HKEY_CLASSES_ROOT\" + k + @"\shell\Show\command", null, kc);
+										showCommand = showCommand.Replace(@"pptview.exe """, @"pptview.exe /s /f """);
+										Microsoft.Win32.Registry.SetValue(@"HKEY_CLASSES_ROOT\" + progId + @"\shell\Show\command", null, showCommand);
 									}
 								}
 								catch { }
@@ -162,12 +162,12 @@ namespace MccKiosk.exe
 				// Is an already running instance listening?
 				try
 				{
-					EventWaitHandle ex;
+					EventWaitHandle updateEvent;
 					// If a running instance owns the update event, this launch only asks it to
 					// update and then exits without locking or starting anything.
-					if ((ex = EventWaitHandle.OpenExisting(@"Global\MCKioskUpdateEvent")) != null)
+					if ((updateEvent = EventWaitHandle.OpenExisting(@"Global\MCKioskUpdateEvent")) != null)
 					{
-						ex.Set();
+						updateEvent.Set();
 						force_update = true;
 					}
 				}
@@ -263,8 +263,7 @@ namespace MccKiosk.exe
 				}
 				
 				// Kiosk.xml
-				string xmlFile = "";
-				xmlFile = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "kiosk.xml");
+				string xmlFile = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "kiosk.xml");
 
 				if (!force_update && File.Exists(xmlFile))
 				{
@@ -275,9 +274,9 @@ namespace MccKiosk.exe
 					// Is an already running instance listening?
 					try
 					{
-						EventWaitHandle ex;
-						if ((ex = EventWaitHandle.OpenExisting(@"Global\MCKioskLockEvent")) != null)
-							ex.Set();
+						EventWaitHandle lockEvent;
+						if ((lockEvent = EventWaitHandle.OpenExisting(@"Global\MCKioskLockEvent")) != null)
+							lockEvent.Set();
 					}
 					catch { }
 
@@ -307,9 +306,9 @@ namespace MccKiosk.exe
 					// Is an already running instance listening?
 					try
 					{
-						EventWaitHandle ex;
-						if ((ex = EventWaitHandle.OpenExisting(@"Global\MCKioskUnlockEvent")) != null)
-							ex.Set();
+						EventWaitHandle unlockEvent;
+						if ((unlockEvent = EventWaitHandle.OpenExisting(@"Global\MCKioskUnlockEvent")) != null)
+							unlockEvent.Set();
 					}
 					catch { }
 					// Killing Explorer makes Windows start the shell again, which then reads the
