@@ -54,7 +54,7 @@ namespace MccKiosk.exe
 					XmlNode uapVisualElementsNode = manifestDoc.SelectSingleNode("//nsUap10:VisualElements", nsUAP) ?? manifestDoc.SelectSingleNode("//ns2013:VisualElements", nsUAP) ?? manifestDoc.SelectSingleNode("//ns2010:VisualElements", nsUAP);
 					// DisplayName may be an ms-resource URI, which is resolved through the
 					// package's resources.pri.
-					displayName = ExtractDisplayName2(installPath, pkg, uapVisualElementsNode.Attributes["DisplayName"].Value);
+					displayName = ExtractDisplayName(installPath, pkg, uapVisualElementsNode.Attributes["DisplayName"].Value);
 					// The logo attribute name differs per manifest schema, and the first one
 					// present is used.
 					XmlAttribute smallLogo = uapVisualElementsNode.Attributes["SmallLogo"] ?? uapVisualElementsNode.Attributes["Square44x44Logo"] ?? uapVisualElementsNode.Attributes["Square30x30Logo"];
@@ -95,21 +95,21 @@ namespace MccKiosk.exe
 		private static String GetAppUserModelId(String packageFullName, String applicationId)
 		{
 			string appUserModelId = string.Empty;
-			using (RegistryKey k = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Classes"))
+			using (RegistryKey classesKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Classes"))
 			{
-				var s = k.GetSubKeyNames().Where((sn) => sn.StartsWith("AppX"));
-				foreach (var sn in s)
+				var appxKeyNames = classesKey.GetSubKeyNames().Where((keyName) => keyName.StartsWith("AppX"));
+				foreach (var keyName in appxKeyNames)
 				{
 					try
 					{
-						using (RegistryKey kk = k.OpenSubKey(string.Format(@"{0}\Shell\Open", sn)))
+						using (RegistryKey openKey = classesKey.OpenSubKey(string.Format(@"{0}\Shell\Open", keyName)))
 						{
-							var pkgfn = kk.GetValue("PackageId", "") as string;
-							if (pkgfn == packageFullName)
+							var packageId = openKey.GetValue("PackageId", "") as string;
+							if (packageId == packageFullName)
 							{
-								using (RegistryKey kkk = k.OpenSubKey(string.Format(@"{0}\Application", sn)))
+								using (RegistryKey applicationKey = classesKey.OpenSubKey(string.Format(@"{0}\Application", keyName)))
 								{
-									appUserModelId = kkk.GetValue("AppUserModelId") as String;
+									appUserModelId = applicationKey.GetValue("AppUserModelId") as String;
 									break;
 								}
 							}
@@ -126,7 +126,7 @@ namespace MccKiosk.exe
 		/// only the last URI segment under "resources", and the fallback keeps every segment after
 		/// the first. The fallback's result is returned even when it is empty.
 		/// </summary>
-		private static String ExtractDisplayName2(String dir, Package package, string displayName)
+		private static String ExtractDisplayName(String dir, Package package, string displayName)
 		{
 			String pri = Path.Combine(dir, "resources.pri");
 			Uri uri;

@@ -22,7 +22,7 @@ namespace MccKiosk.exe
 			// path>? <key>}".
 			string indirectPri = string.Format("@{{{0}? {1}}}", pathToPRI, resourceKey);
 			var initialBuf = new StringBuilder(1024);
-			var result = SHLoadIndirectString(indirectPri, initialBuf, initialBuf.Capacity, IntPtr.Zero);
+			SHLoadIndirectString(indirectPri, initialBuf, initialBuf.Capacity, IntPtr.Zero);
 			return initialBuf.ToString();
 		}
 
