@@ -53,30 +53,30 @@ namespace MccKiosk.exe
 		private void timerAnimation_Tick(object sender, EventArgs e)
 		{
 			// ms to run animation 
-			int ms = 500;
+			int animationMs = 500;
 			// ms to wait between animation parts (ie appear, wait, disappear)
-			int ms0 = 4000;
+			int waitMs = 4000;
 
 			// Elapsed ms since construction. Timeline: 0 to 500 slide up, 500 to 4000 hold, 4000
 			// to 4500 slide down, then close. TickCount wraps only after about 24.9 days.
 			int ticks = System.Environment.TickCount - this.startTickCount;
-			if (ticks < ms)
+			if (ticks < animationMs)
 			{
 				// appearance animation
-				this.vPos = 2 * (int)((this.Height * ticks) / ms);
+				this.vPos = 2 * ((this.Height * ticks) / animationMs);
 				this.Location = new Point(
 					SystemInformation.VirtualScreen.Width - this.Width,
 					SystemInformation.VirtualScreen.Height - this.vPos
 					);
 			}
-			else if (ticks < ms0)
+			else if (ticks < waitMs)
 			{
 				return;
 			}
-			else if (ticks < ms0 + ms)
+			else if (ticks < waitMs + animationMs)
 			{
 				// disappearance animation
-				this.vPos = 2 * (int)(this.Height - ((this.Height * (ticks - ms0)) / ms));
+				this.vPos = 2 * (this.Height - ((this.Height * (ticks - waitMs)) / animationMs));
 				this.Location = new Point(
 					SystemInformation.VirtualScreen.Width - this.Width,
 					SystemInformation.VirtualScreen.Height - this.vPos
