@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Privaro.Winforms;
 
 namespace Privaro.WinForms
 {

@@ -3,11 +3,10 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Privaro.WinForms;
 
 #endregion
 
-namespace Privaro.Winforms
+namespace Privaro.WinForms
 {
     ///<summary>
     ///  User control that allow to look for a string in a ListView
@@ -214,10 +213,10 @@ namespace Privaro.Winforms
             // null and searches are suppressed.
             if (text != "")
             {
-                int count = uxColumnsComboBox.FindStringExact(text);
-                if (count > -1)
+                int index = uxColumnsComboBox.FindStringExact(text);
+                if (index > -1)
                 {
-                    uxColumnsComboBox.SelectedItem = uxColumnsComboBox.Items[count];
+                    uxColumnsComboBox.SelectedItem = uxColumnsComboBox.Items[index];
                 }
             }
         }
