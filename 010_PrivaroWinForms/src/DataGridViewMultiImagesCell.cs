@@ -60,13 +60,13 @@ namespace Privaro.WinForms
             Point pointClient = DataGridView.PointToClient(Cursor.Position);
             if (cellBounds.Contains(pointClient))
             {
-                int i1 = _imgWidth + 4;
+                int slotWidth = _imgWidth + 4;
                 // The strip lies where the cell's alignment puts it, centred by default.
                 int left = cellBounds.X + GetContentBounds(rowIndex).X;
                 // Each picture owns a slot _imgWidth + 4 pixels wide, so with 16-pixel pictures a
                 // pointer 45 pixels right of the strip's left edge gives 45 / 20 = 2; left of the
                 // strip nothing counts as pointed at.
-                int index = pointClient.X < left ? -1 : (pointClient.X - left) / i1;
+                int index = pointClient.X < left ? -1 : (pointClient.X - left) / slotWidth;
                 // The cell is redrawn only when the pointed picture changes or the pointer sits on
                 // the top or bottom pixel row.
                 if (_selectedImageIndex != index
@@ -81,7 +81,7 @@ namespace Privaro.WinForms
                         // With _empty set, the index is still tracked but no outline is drawn.
                         if (!_empty && index >= 0 && index < _imgCount)
                         {
-                            Rectangle rect = new Rectangle(_selectedImageIndex * i1 + left, cellBounds.Y + (cellBounds.Height - _imgHeight - 5) / 2, _imgWidth + 3, _imgHeight + 3);
+                            Rectangle rect = new Rectangle(_selectedImageIndex * slotWidth + left, cellBounds.Y + (cellBounds.Height - _imgHeight - 5) / 2, _imgWidth + 3, _imgHeight + 3);
                             graphics.DrawRectangle(Pens.Red, rect);
                         }
                     }
@@ -119,13 +119,11 @@ namespace Privaro.WinForms
 
         private Image ConcatImage()
         {
-            Bitmap bit1 = null;
-
             // Three 16-pixel pictures give a strip 3 * 20 = 60 pixels wide, as tall as the first
             // picture.
-            bit1 = new Bitmap(_imgCount * (_imgWidth + 4), _listImage[0].Height);
+            Bitmap strip = new Bitmap(_imgCount * (_imgWidth + 4), _listImage[0].Height);
 
-            using (Graphics g = Graphics.FromImage(bit1))
+            using (Graphics g = Graphics.FromImage(strip))
             {
                 for (int i = 0; i < _imgCount; i++)
                 {
@@ -133,7 +131,7 @@ namespace Privaro.WinForms
                     g.DrawImage(_listImage[i], (_imgWidth + 4) * i + 2, 0);
                 }
             }
-            return bit1;
+            return strip;
         }
     }
 }

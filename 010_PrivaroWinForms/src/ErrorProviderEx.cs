@@ -79,28 +79,28 @@ namespace Privaro.WinForms
             _errorsCount += 1;           
 
             Control childControl = null;
-            Control control2 = control;
+            Control ancestor = control;
             // Walks up the parents, remembering the previous one, until the first TabControlEx;
             // only when the child just below it is exactly a TabPage is that page's name flagged.
-            while (control2 != null)
+            while (ancestor != null)
                 {
                 // Exact type test, so a class derived from TabControlEx is passed over and the
                 // walk goes on upward.
-                if (control2.GetType() == typeof(TabControlEx))
+                if (ancestor.GetType() == typeof(TabControlEx))
                     {
                     if (childControl != null)
                         {
                         if (childControl.GetType() == typeof(TabPage))
                             {
                             TabPage tabPageFound = (TabPage)childControl;
-                            ((TabControlEx)control2).SetError(tabPageFound.Name, value);
+                            ((TabControlEx)ancestor).SetError(tabPageFound.Name, value);
                             break;
                             }
                         }
                     break;
                     }
-                childControl = control2;
-                control2 = control2.Parent;
+                childControl = ancestor;
+                ancestor = ancestor.Parent;
                 }
             }
         }
