@@ -149,16 +149,16 @@ namespace Privaro.WinForms
                 // The buffer is emptied only when Cut is enabled. A disabled Cut keeps the
                 // previous buffer.
                 _rowsToCopyList.Clear();
-                foreach (DataGridViewRow l in this.SelectedRows)
+                foreach (DataGridViewRow row in this.SelectedRows)
                 {
-                    if (!l.IsNewRow)
+                    if (!row.IsNewRow)
                     {
                         // Removed rows are kept in the buffer, so Paste can copy their cell values
                         // back later.
-                        this.Rows.Remove(l);
+                        this.Rows.Remove(row);
                         // Inserting at index 0 reverses the enumeration order of SelectedRows.
                         // Paste then replays the buffer from first to last.
-                        _rowsToCopyList.Insert(0, l);
+                        _rowsToCopyList.Insert(0, row);
                     }
                 }
             }
@@ -174,11 +174,11 @@ namespace Privaro.WinForms
             if (_activateCopy)
             {
                 _rowsToCopyList.Clear();
-                foreach (DataGridViewRow l in this.SelectedRows)
+                foreach (DataGridViewRow row in this.SelectedRows)
                 {
-                    if (!l.IsNewRow)
+                    if (!row.IsNewRow)
                     {
-                        _rowsToCopyList.Insert(0, l);
+                        _rowsToCopyList.Insert(0, row);
                     }
                 }
             }
@@ -190,19 +190,18 @@ namespace Privaro.WinForms
         {
             if (_activatePaste)
             {
-                foreach (DataGridViewRow l in _rowsToCopyList)
+                foreach (DataGridViewRow copiedRow in _rowsToCopyList)
                 {
-                    int rowIndex = 0;
                     // Each buffered row adds a new row at the end, and values are copied cell by
                     // cell by position (a cut row's cells report ColumnIndex -1 under Mono). The
                     // source row must come from a grid with a matching column layout, or the
                     // position can fall outside the new row.
                     // The new row belongs to the grid, so it is not disposed here.
-                    DataGridViewRow row = this.Rows[rowIndex = this.Rows.Add()];
+                    DataGridViewRow row = this.Rows[this.Rows.Add()];
                     {
-                        foreach (DataGridViewCell cell in l.Cells)
+                        foreach (DataGridViewCell cell in copiedRow.Cells)
                         {
-                            row.Cells[l.Cells.IndexOf(cell)].Value = cell.Value;
+                            row.Cells[copiedRow.Cells.IndexOf(cell)].Value = cell.Value;
                         }
                     }
                 }
@@ -215,11 +214,11 @@ namespace Privaro.WinForms
             {
                 // Delete leaves the copy buffer as it is, so earlier copied rows can still be
                 // pasted.
-                foreach (DataGridViewRow l in this.SelectedRows)
+                foreach (DataGridViewRow row in this.SelectedRows)
                 {
-                    if (!l.IsNewRow)
+                    if (!row.IsNewRow)
                     {
-                        this.Rows.Remove(l);
+                        this.Rows.Remove(row);
                     }
                 }
             }
@@ -248,36 +247,36 @@ namespace Privaro.WinForms
             // These setters look items up by name. They only work after a ContextMenuStrip has
             // been assigned with the copy items shown. Otherwise Items["New"] returns null. The
             // previous handler is detached first, so only one handler answers each click.
-            this.ContextMenuStrip.Items["New"].Click -= _executeNewActionMethod;
-            this.ContextMenuStrip.Items["New"].Click += method;
+            this.ContextMenuStrip.Items[KeyMenu.New].Click -= _executeNewActionMethod;
+            this.ContextMenuStrip.Items[KeyMenu.New].Click += method;
             _executeNewActionMethod = method;
         }
 
         public void SetCutActionMethod(EventHandler method)
         {
-            this.ContextMenuStrip.Items["Cut"].Click -= _executeCutActionMethod;
-            this.ContextMenuStrip.Items["Cut"].Click += method;
+            this.ContextMenuStrip.Items[KeyMenu.Cut].Click -= _executeCutActionMethod;
+            this.ContextMenuStrip.Items[KeyMenu.Cut].Click += method;
             _executeCutActionMethod = method;
         }
 
         public void SetCopyActionMethod(EventHandler method)
         {
-            this.ContextMenuStrip.Items["Copy"].Click -= _executeCopyActionMethod;
-            this.ContextMenuStrip.Items["Copy"].Click += method;
+            this.ContextMenuStrip.Items[KeyMenu.Copy].Click -= _executeCopyActionMethod;
+            this.ContextMenuStrip.Items[KeyMenu.Copy].Click += method;
             _executeCopyActionMethod = method;
         }
 
         public void SetPasteActionMethod(EventHandler method)
         {
-            this.ContextMenuStrip.Items["Paste"].Click -= _executePasteActionMethod;
-            this.ContextMenuStrip.Items["Paste"].Click += method;
+            this.ContextMenuStrip.Items[KeyMenu.Paste].Click -= _executePasteActionMethod;
+            this.ContextMenuStrip.Items[KeyMenu.Paste].Click += method;
             _executePasteActionMethod = method;
         }
 
         public void SetDeleteActionMethod(EventHandler method)
         {
-            this.ContextMenuStrip.Items["Delete"].Click -= _executeDeleteActionMethod;
-            this.ContextMenuStrip.Items["Delete"].Click += method;
+            this.ContextMenuStrip.Items[KeyMenu.Delete].Click -= _executeDeleteActionMethod;
+            this.ContextMenuStrip.Items[KeyMenu.Delete].Click += method;
             _executeDeleteActionMethod = method;
         }
         # endregion
@@ -422,10 +421,10 @@ namespace Privaro.WinForms
                             this.ContextMenuStrip.Items.Add(new ToolStripSeparator());
                         }
 
-                        ToolStripMenuItem refreshMtoolStItem = new ToolStripMenuItem(Strings.strRefresh,
+                        ToolStripMenuItem refreshMenuItem = new ToolStripMenuItem(Strings.strRefresh,
                                                                         Resources.refresh,
                                                                         new EventHandler(this.uxRefreshMenuItem_Click));
-                        this.ContextMenuStrip.Items.Add(refreshMtoolStItem);
+                        this.ContextMenuStrip.Items.Add(refreshMenuItem);
                     }
 
                     if (!this._hideExportItemsContextMenu)
@@ -963,8 +962,8 @@ namespace Privaro.WinForms
             // restauration des boutons par défaut pour le refresh sur le focus_lost
             if (_IHMParentForm != null)
             {
-                _IHMParentForm.CancelButton = (IButtonControl)(_IHMDefaultCancelButton);
-                _IHMParentForm.AcceptButton = (IButtonControl)(_IHMDefaultAcceptButton);
+                _IHMParentForm.CancelButton = _IHMDefaultCancelButton;
+                _IHMParentForm.AcceptButton = _IHMDefaultAcceptButton;
                 _IHMDefaultButtonsSaved = false;
             }
         }
@@ -1008,13 +1007,13 @@ namespace Privaro.WinForms
             {
                 ToolStripItem[] item;
                 item = this.ContextMenuStrip.Items.Find(KeyMenu.Cut, false);
-                if (item.Length != 0) ((ToolStripMenuItem)item[0]).ShortcutKeys = Keys.X | Keys.Control;
+                if (item.Length != 0) ((ToolStripMenuItem)item[0]).ShortcutKeys = ShortcutKeyMenu.Cut;
 
                 item = this.ContextMenuStrip.Items.Find(KeyMenu.Copy, false);
-                if (item.Length != 0) ((ToolStripMenuItem)item[0]).ShortcutKeys = Keys.C | Keys.Control;
+                if (item.Length != 0) ((ToolStripMenuItem)item[0]).ShortcutKeys = ShortcutKeyMenu.Copy;
 
                 item = this.ContextMenuStrip.Items.Find(KeyMenu.Paste, false);
-                if (item.Length != 0) ((ToolStripMenuItem)item[0]).ShortcutKeys = Keys.V | Keys.Control;
+                if (item.Length != 0) ((ToolStripMenuItem)item[0]).ShortcutKeys = ShortcutKeyMenu.Paste;
             }
             else
             {
