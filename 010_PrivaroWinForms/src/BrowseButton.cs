@@ -334,7 +334,7 @@ namespace Privaro.WinForms
                         _generalDialogResult = drivesListForm.ShowDialog();
                         if (_generalDialogResult == DialogResult.OK)
                         {
-                            _diskName = drivesListForm.GetSeletedDrive();
+                            _diskName = drivesListForm.GetSelectedDrive();
                         }
                         drivesListForm.Dispose();
                         break;
@@ -355,7 +355,7 @@ namespace Privaro.WinForms
                         StringBuilder stb_account = new StringBuilder(255, 255);
 
                         // Variable qui récupère le détail du compte NT
-                        StringBuilder stb_used = new StringBuilder(255, 255);
+                        StringBuilder stb_detail = new StringBuilder(255, 255);
 
                         if (_NTAccount != null && _NTAccount != "")
                         {
@@ -364,7 +364,7 @@ namespace Privaro.WinForms
 
                         // The server argument is null. Any non-zero return counts as OK, and zero
                         // as Cancel.
-                        _generalDialogResult = (GetUserDetailNT(0, null, stb_account, stb_used) != 0) ? DialogResult.OK : DialogResult.Cancel;
+                        _generalDialogResult = (GetUserDetailNT(0, null, stb_account, stb_detail) != 0) ? DialogResult.OK : DialogResult.Cancel;
 
                         if (_generalDialogResult == System.Windows.Forms.DialogResult.OK)
                         {

@@ -41,7 +41,7 @@ namespace Privaro.WinForms
             uxDrivesListBox.DoubleClick += (sender, e) => { DialogResult = DialogResult.OK; };
         }
 
-        public string GetSeletedDrive()
+        public string GetSelectedDrive()
         {
             return uxDrivesListBox.SelectedItem as string ?? "";
         }

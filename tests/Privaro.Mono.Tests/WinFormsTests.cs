@@ -219,7 +219,7 @@ namespace Privaro.Mono.Tests
                 var answer = WithDialog(() => browse.ShowDialog(), dialog =>
                 {
                     Assert.IsType<DrivesListForm>(dialog);
-                    Assert.Equal("/", ((DrivesListForm)dialog).GetSeletedDrive());
+                    Assert.Equal("/", ((DrivesListForm)dialog).GetSelectedDrive());
                     dialog.AcceptButton.PerformClick();
                 });
                 Assert.Equal(DialogResult.OK, answer);
