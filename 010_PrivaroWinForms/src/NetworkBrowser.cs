@@ -65,9 +65,9 @@ namespace Privaro.WinForms
 
 			// The new-style dialog needs a single-threaded apartment. On an MTA thread the flag is
 			// cleared in publicOptions itself, so it also stays off for later calls.
-			if(((publicOptions & 64) != 0) && System.Threading.ApartmentState.MTA == System.Windows.Forms.Application.OleRequired())
+			if(((publicOptions & NewDialogStyle) != 0) && System.Threading.ApartmentState.MTA == System.Windows.Forms.Application.OleRequired())
 			{
-				publicOptions &= ~64;
+				publicOptions &= ~NewDialogStyle;
 			}
 
 			IntPtr pIDL = System.IntPtr.Zero;
@@ -169,11 +169,11 @@ namespace Privaro.WinForms
 		{
 			get
 			{
-				return ((publicOptions & 1) != 0);
+				return ((publicOptions & RestrictToFileSystem) != 0);
 			}
 			set
 			{
-				SetOptionField(1, value);
+				SetOptionField(RestrictToFileSystem, value);
 			}
 		}
 
