@@ -95,7 +95,7 @@ namespace Privaro.WinForms
                 {
                 if (((IntItem)comboBox.Items[cpt]).ItemData == itemData)
                     {
-                    comboBox.Value = ((IntItem)comboBox.Items[cpt]);
+                    comboBox.Value = comboBox.Items[cpt];
                     itemDataTrouved = true;
                     break;
                     }

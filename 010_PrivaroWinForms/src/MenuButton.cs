@@ -92,22 +92,22 @@ namespace Privaro.WinForms
         ToolStripMenuItem menuItem = (ToolStripMenuItem)item;
         if (menuItem.Text == "-")
         {
-          ToolStripSeparator seperatorItem = new ToolStripSeparator();
-          _contextMenuStrip.Items.Add(seperatorItem);
+          ToolStripSeparator separatorItem = new ToolStripSeparator();
+          _contextMenuStrip.Items.Add(separatorItem);
         }
         else
         {
-          ToolStripMenuItem temp = new ToolStripMenuItem();
-          temp.Text = menuItem.Text;
-          temp.Image = menuItem.Image;
-          temp.Name = menuItem.Name;
-          temp.Enabled = menuItem.Enabled;
-          if (!menuItem.HasDropDownItems) temp.Click += new EventHandler(MenuItem_Clicked);
+          ToolStripMenuItem itemCopy = new ToolStripMenuItem();
+          itemCopy.Text = menuItem.Text;
+          itemCopy.Image = menuItem.Image;
+          itemCopy.Name = menuItem.Name;
+          itemCopy.Enabled = menuItem.Enabled;
+          if (!menuItem.HasDropDownItems) itemCopy.Click += new EventHandler(MenuItem_Clicked);
           foreach (ToolStripMenuItem child in menuItem.DropDownItems)
           {
-            AddMenuItemAndSetEventHandler(temp, child);
+            AddMenuItemAndSetEventHandler(itemCopy, child);
           }
-          _contextMenuStrip.Items.Add(temp);
+          _contextMenuStrip.Items.Add(itemCopy);
         }
       }
       // Opens 65 px right of the button's left edge, overlapping its bottom edge by one pixel.

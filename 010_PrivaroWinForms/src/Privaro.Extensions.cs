@@ -61,18 +61,18 @@ namespace Privaro.WinForms
 		/// </summary>
 		protected override void OnSubscribeControlEvents(Control control) {
 			base.OnSubscribeControlEvents(control);
-			System.Windows.Forms.NumericUpDown numericUpDown1 =
+			System.Windows.Forms.NumericUpDown numericUpDown =
 				(System.Windows.Forms.NumericUpDown)control;
-			numericUpDown1.ValueChanged +=new System.EventHandler(OnValueChanged);
+			numericUpDown.ValueChanged +=new System.EventHandler(OnValueChanged);
 		}
 
 		protected override void OnUnsubscribeControlEvents(Control control) {
 			base.OnUnsubscribeControlEvents(control);
-			System.Windows.Forms.NumericUpDown numericUpDown1 =
+			System.Windows.Forms.NumericUpDown numericUpDown =
 				(System.Windows.Forms.NumericUpDown)control;
 			// A new delegate still unsubscribes, because delegates compare equal by target and
 			// method.
-			numericUpDown1.ValueChanged -=new System.EventHandler(OnValueChanged);
+			numericUpDown.ValueChanged -=new System.EventHandler(OnValueChanged);
 		}
 
 		public event EventHandler ValueChanged;

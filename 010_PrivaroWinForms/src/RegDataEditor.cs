@@ -38,7 +38,7 @@ namespace Privaro.WinForms
 
         private void uxRegDataTextBox_KeyPress(object sender, KeyPressEventArgs e)
         {
-            int c = ((int)(e.KeyChar));
+            int c = e.KeyChar;
             // Only binary mode filters keys, so multi-string text is typed freely.
             if (_type == RegDataEditor.BINARY_TYPE)
             {

@@ -85,7 +85,7 @@ namespace Privaro.WinForms
                 {
                 if (((StringItem)comboBox.Items[cpt]).ItemData == itemData)
                     {
-                    comboBox.Value = ((StringItem)comboBox.Items[cpt]);
+                    comboBox.Value = comboBox.Items[cpt];
                     itemDataTrouved = true;
                     break;
                     }
