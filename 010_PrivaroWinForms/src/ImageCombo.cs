@@ -100,11 +100,11 @@ namespace Privaro.WinForms
 			if(Items[e.Index] is ImageComboItem)
 			{
 				// The item stays in the list, so it is not disposed here.
-				ImageComboItem imgCombo = (ImageComboItem)Items[e.Index];
+				ImageComboItem comboItem = (ImageComboItem)Items[e.Index];
 				{
-					if (imgCombo.Image != null)
+					if (comboItem.Image != null)
 					{
-						e.Graphics.DrawImage(imgCombo.Image, imgRect);
+						e.Graphics.DrawImage(comboItem.Image, imgRect);
 					}
 				}
 			}
